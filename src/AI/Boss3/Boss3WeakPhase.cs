@@ -1,0 +1,68 @@
+using System;
+using AI.Boss3;
+using BehaviorTree;
+using Conditions;
+using Items;
+using LightAttacks;
+using UnityEngine;
+using Input = UnityEngine.Input;
+using Random = UnityEngine.Random;
+
+
+namespace AI.Boss3
+{
+    /// <summary>
+    /// Final phase: a single slap that can only be chosen when an enemy is close. It defines no
+    /// transition.
+    /// </summary>
+    public class Boss3WeakPhase : Boss3BaseState
+    {
+        public override float AttackInterval
+        {
+            get
+            {
+                return 4f;
+            }
+        }
+
+        public override void Enter()
+        {
+            PhaseAssignment.Phase = 3;
+            Player.Attacker.Interrupt();
+            // Slows the boss to 2 while in this phase.
+            Player.MoveSpeed = 2f;
+            PotentialAtk.Clear();
+            NextAttack = Time.timeSinceLevelLoad + AttackInterval;
+
+            Boss3BaseState.AttackWrapper eg = new Boss3BaseState.AttackWrapper();
+            eg.Index = (int)Boss3AttackAssignment.AttackIndex.Slap;
+            eg.IdealDistance = Mathf.Infinity;
+            eg.Weight = 12;
+            eg.Cooldown = 4f;
+            eg.DistanceComparison = ConditionOp.Less;
+            // Usable only while a living enemy is within 10 units. It compares squared lengths, 10
+            // squared being 100, to avoid a square root.
+            eg.CheckFunc = () =>
+            {
+                float distance = 10f;
+                foreach (var enemy in PlayerManager.GetEnemiesOf(Player.Team))
+                {
+                    // Skips destroyed or dead enemies, so the slap is never offered for them.
+                    if (enemy && enemy.Health.IsAlive)
+                    {
+                        Vector2 origin = enemy.transform.position;
+                        Vector2 target = Player.transform.position;
+                        var diff = (target - origin);
+                        if (diff.sqrMagnitude < distance * distance)
+                        {
+                            return true;
+                        }
+                    }
+                }
+                return false;
+            };
+            PotentialAtk.Add(eg);
+        }
+
+    }
+}

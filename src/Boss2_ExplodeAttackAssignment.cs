@@ -1,0 +1,18 @@
+using Attacks.Boss1;
+using Attacks.Boss2;
+using AI.Boss2;
+using UnityEngine;
+
+
+public class Boss2_ExplodeAttackAssignment : AttackAssignment
+{
+    public ParticleSystem ExplodeEffect;
+    
+    protected override void InternalAttackAssign()
+    {
+        // Registers no attacks. The state is added before SetState selects it.
+        BossInputController inputController = GetComponent<BossInputController>();
+        inputController.Machine.AddState<Boss2_ExplodePhase>();
+        inputController.Machine.SetState<Boss2_ExplodePhase>();
+    }
+}
