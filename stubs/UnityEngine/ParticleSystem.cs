@@ -1,0 +1,77 @@
+// Stand-in for Unity's ParticleSystem: nothing is simulated; it keeps its state and counts what it emits.
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+        /// <summary>Off by default here, unlike Unity, so that a system plays only when asked.</summary>
+        public bool playOnAwake;
+        [SerializeField] private MinMaxCurve m_StartSpeed = 5f;
+        [SerializeField] private MinMaxCurve m_StartLifetime = 5f;
+        private bool _playing;
+        private int _count;
+
+        public bool isPlaying => _playing;
+
+        /// <summary>Everything emitted since the last Clear.</summary>
+        public int particleCount => _count;
+
+        public MainModule main => new MainModule(this);
+
+        public void Play() => _playing = true;
+
+        public void Stop() => _playing = false;
+
+        public void Clear() => _count = 0;
+
+        public void Emit(int count)
+        {
+            if (count > 0) _count += count;
+        }
+
+        public void Emit(EmitParams emitParams, int count) => Emit(count);
+
+        private void OnEnable()
+        {
+            if (playOnAwake) Play();
+        }
+
+        /// <summary>A view onto its system's settings: setting a member changes the system.</summary>
+        public struct MainModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal MainModule(ParticleSystem system) { _system = system; }
+
+            public MinMaxCurve startSpeed
+            {
+                get => _system.m_StartSpeed;
+                set => _system.m_StartSpeed = value;
+            }
+
+            public MinMaxCurve startLifetime
+            {
+                get => _system.m_StartLifetime;
+                set => _system.m_StartLifetime = value;
+            }
+        }
+
+        /// <summary>Only the constant mode.</summary>
+        public struct MinMaxCurve
+        {
+            public float constant;
+
+            public MinMaxCurve(float constant) { this.constant = constant; }
+
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        public struct EmitParams
+        {
+            public Vector3 position { get; set; }
+            public Vector3 rotation3D { get; set; }
+            public Vector3 velocity { get; set; }
+            public float startSize { get; set; }
+            public float startLifetime { get; set; }
+        }
+    }
+}
