@@ -1,6 +1,5 @@
 using UnityEngine;
 using InputSystem.Keybinds;
-using AI.Attack;
 using System;
 using AI;
 

@@ -1,8 +1,6 @@
 using System;
 using AI;
 using InputSystem.Components;
-using InputSystem.Flags;
-using InputSystem.StateMachine;
 using UnityEngine;
 
 /// <summary>

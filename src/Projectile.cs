@@ -21,7 +21,7 @@ public class Projectile : MonoBehaviour
     protected HashSet<GameObject> hitHistory = new HashSet<GameObject>();
 
 
-    public void Setup(AttackerComponent attacker, float speed, float damage, DamageType type, bool destroyOnImpact, string impactSound = null)
+    public void Setup(AttackerComponent attacker, float speed, float damage, DamageType type, bool destroyOnImpact = false, string impactSound = null)
     {
         Speed = speed;
         Attacker = attacker;

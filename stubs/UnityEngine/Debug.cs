@@ -8,6 +8,8 @@ namespace UnityEngine
         /// <summary>Raised for every line logged, with true for errors (stand-in only; tests listen).</summary>
         public static event Action<string, bool> Logged;
 
+        internal static void ClearListeners() => Logged = null;
+
         private static void Write(object message, bool error)
         {
             var text = message?.ToString() ?? "Null";

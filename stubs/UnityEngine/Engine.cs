@@ -80,6 +80,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Random.InitState(0);
+            Debug.ClearListeners();
             SceneManagement.SceneManager.ResetState();
             ResetHook?.Invoke();
         }

@@ -53,6 +53,21 @@ namespace UnityEngine
             return best;
         }
 
+        /// <summary>Every collider the ray meets within distance, nearest first.</summary>
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = -1)
+        {
+            var dir = direction.normalized;
+            var hits = new List<RaycastHit2D>();
+            foreach (var c in LiveColliders())
+            {
+                if (!InMask(layerMask, c.gameObject.layer)) continue;
+                if (!RayBox(origin, dir, c.bounds, out float t, out Vector2 normal) || t > distance) continue;
+                hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t, normal = normal, distance = t });
+            }
+            hits.Sort((x, y) => x.distance.CompareTo(y.distance));
+            return hits.ToArray();
+        }
+
         /// <summary>Makes the pair pass through each other (and stop touching) until called again with false.</summary>
         public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
         {

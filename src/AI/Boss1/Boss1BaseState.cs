@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cinematics;
 using UnityEngine;
 
 namespace AI.Boss1

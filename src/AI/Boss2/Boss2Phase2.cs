@@ -2,7 +2,6 @@ namespace AI.Boss2
 {
     using UnityEngine;
     using Attacks.Boss2;
-    using AI.FuzzyBehavior;
 
     
     /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using AI.Boss3;
-using BehaviorTree;
 using Conditions;
-using Items;
-using LightAttacks;
 using UnityEngine;
 using Input = UnityEngine.Input;
 using Random = UnityEngine.Random;

@@ -1,7 +1,4 @@
 using AI.Boss3;
-using BehaviorTree;
-using Items;
-using LightAttacks;
 using UnityEngine;
 
 namespace AI.Boss3

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Random = UnityEngine.Random;
-using InputKeybinds;
 using InputSystem.Keybinds;
 
 namespace AI.DemoBoss

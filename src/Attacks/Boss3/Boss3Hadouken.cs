@@ -1,5 +1,4 @@
 using UnityEngine;
-using Propagators;
 
 namespace Attacks.Boss3
 {

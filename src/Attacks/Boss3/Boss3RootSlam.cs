@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Propagators;
 using UnityEngine;
 
 namespace Attacks.Boss3

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using InputSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Play
+{
+    /// <summary>
+    /// One builder per level: what that scene holds for the game's code, built in place of a
+    /// Unity scene file. The shared pieces are here.
+    /// </summary>
+    public static partial class Levels
+    {
+        public static void RegisterAll()
+        {
+            SceneManager.RegisterScene(nameof(GameLevels.MainMenu), MainMenu);
+            SceneManager.RegisterScene(nameof(GameLevels.HubLevel), HubLevel);
+            SceneManager.RegisterScene(nameof(GameLevels.DemoLevel), DemoLevel);
+            SceneManager.RegisterScene(nameof(GameLevels.Boss1Room), Boss1Room);
+            SceneManager.RegisterScene(nameof(GameLevels.Boss2Room), Boss2Room);
+            SceneManager.RegisterScene(nameof(GameLevels.FinalBossRoom), FinalBossRoom);
+            SceneManager.RegisterScene(nameof(GameLevels.EndgameScreen), EndgameScreen);
+        }
+
+        public const string PlayerPrefab = "Prefabs/Player";
+
+        /// <summary>
+        /// Joins: the first player on the keyboard, the others on gamepads 1, 2, 3.
+        /// </summary>
+        public static PlayerJoinState Join(int players)
+        {
+            var state = new GameObject("_PlayerJoinState").AddComponent<PlayerJoinState>();
+            state.PlayerPrefabs.Add(Resources.Load<GameObject>(PlayerPrefab));
+            for (int i = 0; i < players; i++)
+            {
+                state.Joins.Add(new PlayerJoin
+                {
+                    InputType = i == 0 ? InputType.KeyboardMouse : InputType.XboxGamepad,
+                    GamepadIndex = i - 1,
+                });
+            }
+            return state;
+        }
+
+        public static GameObject Object(string name, Vector3 position, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            go.transform.position = position;
+            return go;
+        }
+
+        /// <summary>
+        /// The camera that frames every tracked character.
+        /// </summary>
+        public static AutoCamera Camera()
+        {
+            var go = new GameObject("Main Camera");
+            go.AddComponent<Camera>();
+            return go.AddComponent<AutoCamera>();
+        }
+
+        /// <summary>
+        /// Spawns the players at the points (the debug player with no joins).
+        /// </summary>
+        public static SpawnPlayers Players(params Vector3[] points)
+        {
+            var go = new GameObject("SpawnPlayers");
+            var spawn = go.AddComponent<SpawnPlayers>();
+            spawn.DebugPrefab = Resources.Load<GameObject>(PlayerPrefab);
+            spawn.PlayerAnimators.Add(Resources.Load<RuntimeAnimatorController>("Animators/Player"));
+            for (int i = 0; i < points.Length; i++)
+                spawn.SpawnPoints.Add(Object("Spawn " + i, points[i], go.transform).transform);
+            return spawn;
+        }
+
+        /// <summary>
+        /// "World" walls around the arena (inner size), and camera bounds a little outside them.
+        /// </summary>
+        public static void Walls(Vector2 center, Vector2 size)
+        {
+            var root = new GameObject("Walls");
+            void Wall(string name, Vector2 at, Vector2 extent)
+            {
+                var wall = Object(name, at, root.transform);
+                wall.layer = LayerMask.NameToLayer("World");
+                wall.AddComponent<BoxCollider2D>().size = extent;
+            }
+            Wall("North", center + new Vector2(0, size.y / 2 + 0.5f), new Vector2(size.x + 2, 1));
+            Wall("South", center - new Vector2(0, size.y / 2 + 0.5f), new Vector2(size.x + 2, 1));
+            Wall("East", center + new Vector2(size.x / 2 + 0.5f, 0), new Vector2(1, size.y + 2));
+            Wall("West", center - new Vector2(size.x / 2 + 0.5f, 0), new Vector2(1, size.y + 2));
+            var bounds = root.AddComponent<CameraBounds>();
+            bounds.Bounds = new Bounds(center, new Vector3(size.x + 2, size.y + 2, 2000));
+        }
+
+        private static void MainMenu()
+        {
+            Camera();
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Camera shake added up from impulses and applied through AutoCamera.CalcView. Each impulse
+/// starts at strength b, decays by a per second, and shakes at c per second.
+/// </summary>
+public static class ScreenShake
+{
+    private struct Impulse
+    {
+        public float Strength;
+        public float Decay;
+        public float Speed;
+        public float Start;
+    }
+
+    private static readonly List<Impulse> Impulses = new List<Impulse>();
+    private static AutoCamera _hooked;
+
+    /// <summary>
+    /// With a config key, "{key}.Decay", "{key}.Strength" and "{key}.Speed" in the settings file
+    /// replace the three values.
+    /// </summary>
+    public static void AddScreenShake(float a, float b, float c, string configKey = null)
+    {
+        if (configKey != null)
+        {
+            a = Configuration.GlobalConfig.GetConfiguredOverride(a, configKey + ".Decay");
+            b = Configuration.GlobalConfig.GetConfiguredOverride(b, configKey + ".Strength");
+            c = Configuration.GlobalConfig.GetConfiguredOverride(c, configKey + ".Speed");
+        }
+        Impulses.Add(new Impulse { Decay = a, Strength = b, Speed = c, Start = Time.time });
+        var cam = AutoCamera.Instance;
+        if (cam && cam != _hooked)
+        {
+            cam.CalcView += Apply;
+            _hooked = cam;
+        }
+    }
+
+    /// <summary>
+    /// The shake's current displacement of the camera.
+    /// </summary>
+    public static Vector3 Offset
+    {
+        get
+        {
+            Vector3 offset = Vector3.zero;
+            Impulses.RemoveAll(i => i.Strength * Mathf.Exp(-i.Decay * (Time.time - i.Start)) < 0.001f);
+            foreach (var i in Impulses)
+            {
+                float age = Time.time - i.Start;
+                float amp = i.Strength * Mathf.Exp(-i.Decay * age);
+                float phase = age * i.Speed * 2 * Mathf.PI;
+                offset += new Vector3(Mathf.Sin(phase + i.Start), Mathf.Cos(phase * 1.3f + i.Start), 0) * amp;
+            }
+            return offset;
+        }
+    }
+
+    private static void Apply(RefWrap<Vector3> view)
+    {
+        view.Value += Offset;
+    }
+}

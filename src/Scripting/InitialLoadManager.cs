@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Start-up work found by attribute: runs every [DelayedLoadMethod] once, and lets others find
+/// types and methods that carry an attribute.
+/// </summary>
+public static class InitialLoadManager
+{
+    private const BindingFlags StaticMethods = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+    private static Type[] GameTypes => typeof(InitialLoadManager).Assembly.GetTypes();
+
+    [RuntimeInitializeOnLoadMethod]
+    private static void RunDelayedLoadMethods()
+    {
+        RunMethodsWithAttribute<DelayedLoadMethodAttribute>((type, method, attr) => method.Invoke(null, null));
+    }
+
+    public static void FindTypesWithAttribute<TAttr>(Action<Type, TAttr> callback) where TAttr : Attribute
+    {
+        foreach (var type in GameTypes)
+        {
+            var attr = type.GetCustomAttribute<TAttr>();
+            if (attr != null)
+                callback(type, attr);
+        }
+    }
+
+    public static void RunMethodsWithAttribute<TAttr>(Action<Type, MethodInfo, TAttr> callback) where TAttr : Attribute
+    {
+        foreach (var type in GameTypes)
+        {
+            foreach (var method in type.GetMethods(StaticMethods).Where(m => m.DeclaringType == type))
+            {
+                var attr = method.GetCustomAttribute<TAttr>();
+                if (attr != null)
+                    callback(type, method, attr);
+            }
+        }
+    }
+}
