@@ -55,6 +55,7 @@ namespace Attacks.Boss3
                 // can find the active one.
                 Assignment.CurrWhirlpool = whirlpool;
                 var whirlpoolProj = whirlpool.GetComponent<Projectile>();
+                whirlpool.GetComponent<Boss3WhirlpoolProj>().Player = Player;
                 // Damage is scaled by the frame time at spawn, so the configured 8 acts as a rate
                 // per second of contact, not a per-hit value.
                 whirlpoolProj.Setup(Player.Attacker, whirlpoolProj.Speed, Damage * Time.deltaTime, whirlpoolProj.Type, false);
