@@ -394,7 +394,7 @@ namespace AI.Boss3
             Vector2 ret = Vector2.zero;
             Vector3 curr = PositionForMove;
 
-            if (_playerCount <= 0)
+            if (_playerCount <= 0 || float.IsInfinity(DesiredDistance)) // any distance will do: stay put, no NaN
             {
                 return Vector2.zero;
             }
