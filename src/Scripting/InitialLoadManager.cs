@@ -11,7 +11,9 @@ public static class InitialLoadManager
 {
     private const BindingFlags StaticMethods = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-    private static Type[] GameTypes => typeof(InitialLoadManager).Assembly.GetTypes();
+    // Every assembly the engine counts as game code (each that references UnityEngine), as Unity
+    // scans all of a project's script assemblies.
+    private static Type[] GameTypes => Engine.GameAssemblies.SelectMany(a => a.GetTypes()).ToArray();
 
     [RuntimeInitializeOnLoadMethod]
     private static void RunDelayedLoadMethods()
