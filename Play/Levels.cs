@@ -76,6 +76,18 @@ namespace Play
         }
 
         /// <summary>
+        /// The players' status cards. Call it after Players(): the setup subscribes to SpawnPlayers.
+        /// </summary>
+        public static PlayerStatusUISetup StatusUI()
+        {
+            var go = new GameObject("StatusUI");
+            go.AddComponent<Canvas>();
+            var setup = go.AddComponent<PlayerStatusUISetup>();
+            setup.Prefab = Resources.Load<GameObject>("Prefabs/IngameUI/PlayerStatusCard");
+            return setup;
+        }
+
+        /// <summary>
         /// "World" walls around the arena (inner size), and camera bounds a little outside them.
         /// </summary>
         public static void Walls(Vector2 center, Vector2 size)
