@@ -4,10 +4,33 @@ namespace Play
 {
     public static partial class Levels
     {
+        public const string DemoBossPrefab = "Prefabs/Bosses/DemoBoss";
+
+        /// <summary>
+        /// The first Guardian's arena: the boss, the totem that feeds its shield, the players, the
+        /// level end.
+        /// </summary>
         private static void DemoLevel()
         {
             Camera();
+            Walls(Vector2.zero, new Vector2(32, 20));
+            var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(DemoBossPrefab), new Vector3(0, 5), Quaternion.identity);
+            boss.name = "DemoBoss";
+
+            // The shield breaks only with Unholy damage, which no player deals: the totem's
+            // death lands that hit.
+            var totem = Object("Totem", new Vector3(-13, 7));
+            totem.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
+            totem.AddComponent<HealthComponent>().BaseHealth = 20;
+            var shield = boss.GetComponent<ImmortalUntilDamagedByType>();
+            var death = totem.AddComponent<DeathComponent>();
+            death.DestroyOnDeath = true;
+            death.OnDeath += () => shield.BlocksHit(new DamageInfo { Type = shield.Type });
+
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
+            end.Boss = boss.GetComponent<PlayerController>();
+            end.QuestPrefix = "BOSS0_";
         }
     }
 }
