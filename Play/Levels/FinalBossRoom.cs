@@ -19,18 +19,21 @@ namespace Play
             var floaty = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(FloatyPrefab), new Vector3(0, 2), Quaternion.identity)
                 .GetComponent<PlayerController>();
             floaty.name = "Floaty";
+            StatusUI();
 
             var refs = new GameObject("FinalCutsceneReferences").AddComponent<FinalCutsceneReferences>();
             refs.Floaty = floaty;
             var portal = Object("Portal", new Vector3(0, 6));
             refs.Portal = portal.AddComponent<ParticleSystem>();
+            portal.AddComponent<SpriteRenderer>();
+            portal.transform.localScale = new Vector3(3, 3, 1);
             var portalAudio = portal.AddComponent<AudioSource>();
             portalAudio.loop = true;
-            portalAudio.clip = AudioClip.Create("PortalLoop", 4);
+            portalAudio.clip = Resources.Load<AudioClip>("Sounds/Portal/Portal_Loop");
             portal.AddComponent<CameraTrackTarget>().enabled = false;
             refs.PortalBoom = Object("PortalBoom", new Vector3(0, 6)).AddComponent<ParticleSystem>();
             refs.HubMusic = Music("HubMusic");
-            refs.BossMusic = Music("BossMusic");
+            refs.BossMusic = Music("Boss3Music");
             refs.HubMusic.Play();
 
             PlayerController Starter() => PlayerManager.GetAllPlayers().First();
@@ -38,11 +41,14 @@ namespace Play
             floaty.Health.Death.OnDeath += () => DialogueManager.StartDialogue("FLOATY_DEATH", Starter());
         }
 
-        private static AudioSource Music(string name)
+        /// <summary>
+        /// A looping music source on its own object.
+        /// </summary>
+        private static AudioSource Music(string clip)
         {
-            var music = new GameObject(name).AddComponent<AudioSource>();
+            var music = new GameObject(clip).AddComponent<AudioSource>();
             music.loop = true;
-            music.clip = AudioClip.Create(name, 120);
+            music.clip = Resources.Load<AudioClip>("Sounds/Music/" + clip);
             return music;
         }
     }

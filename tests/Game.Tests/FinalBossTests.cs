@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AI;
 using AI.Boss3;
@@ -54,7 +55,8 @@ namespace Game.Tests
             Load(GameLevels.FinalBossRoom);
             Step();
             DialogueManager.Instance.FinishDialogue();
-            Step();
+            // Attuned to Water the player takes each hit at its base amount.
+            Hold(1, KeyCode.X);
         }
 
         private static void Begin(Boss3AttackAssignment.AttackIndex index)
@@ -63,11 +65,43 @@ namespace Game.Tests
             Floaty.Attacker.BeginAttack(Floaty.Attacker.LightAttack);
         }
 
-        private static BaseAttack StepWhile(Func<bool> cond, int max)
+        private static void StepWhile(Func<bool> cond, int max)
         {
             for (int i = 0; i < max && cond(); i++)
                 Step();
-            return Floaty ? Floaty.Attacker.CurrentAttack : null;
+        }
+
+        /// <summary>
+        /// Floaty turned hostile as GAMEEND's refusal does it, with an undying player.
+        /// </summary>
+        private static void Fight()
+        {
+            Quiet();
+            Player.Health.NoDeath = true;
+            ((BossInputController)Floaty.Input).Machine.SetState<Boss3Phase1>();
+            Step();
+        }
+
+        /// <summary>
+        /// The attacks Floaty starts over the frames (Floaty staying on the board).
+        /// </summary>
+        private static HashSet<Type> Attacks(int frames)
+        {
+            var seen = new HashSet<Type>();
+            for (int i = 0; i < frames; i++)
+            {
+                Step();
+                if (Floaty.Attacker.CurrentAttack)
+                    seen.Add(Floaty.Attacker.CurrentAttack.GetType());
+                Assert.False(float.IsNaN(Floaty.transform.position.x));
+            }
+            return seen;
+        }
+
+        private static void Hurt(float toHealth)
+        {
+            Floaty.Health.TakeDamage(new DamageInfo { BaseAmount = Floaty.Health.CurrentHealth - toHealth });
+            Step(3);
         }
 
         [Fact]
@@ -86,6 +120,170 @@ namespace Game.Tests
             Step(30);
             Assert.True(Vector3.Distance(pool.transform.position, before) < Vector3.Distance(start, before));
             Assert.True(Vector3.Distance(Player.transform.position, start) < Vector3.Distance(before, start));
+        }
+        [Fact]
+        public void GameEndRefusedTurnsFloatyHostileWithBossMusic()
+        {
+            Talk(allow: false);
+            Advance(() => !DialogueManager.Instance.Active);
+            var refs = FinalCutsceneReferences.Instance;
+            Assert.Contains("[Dialogue] I'm sorry...  But it must be done.", Log);
+            Assert.True(refs.PortalBoom.isPlaying);
+            Assert.False(refs.HubMusic.isPlaying);
+            Assert.True(refs.BossMusic.isPlaying);
+            Assert.IsType<Boss3Phase1>(State);
+            Assert.IsType<Boss3Whirlpool>(Floaty.Attacker.CurrentAttack);
+            Assert.False(Player.Input.ShouldFreeze);
+        }
+
+        [Fact]
+        public void GameEndAllowedLetsFloatyLeaveAndLoadsTheEndgameScreen()
+        {
+            Talk(allow: true);
+            Advance(() => Log.Contains("[Dialogue] Thank you."));
+            Hold(1, KeyCode.Return);
+            var floaty = Floaty;
+            StepWhile(() => floaty, 300);
+            Assert.Equal(nameof(GameLevels.FinalBossRoom), SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, OverlayController.GetCurrentOverlayColor().a, 2);
+            StepWhile(() => SceneManager.GetActiveScene().name != nameof(GameLevels.EndgameScreen), 1200);
+            Step(2);
+            Assert.Equal(nameof(GameLevels.EndgameScreen), SceneManager.GetActiveScene().name);
+            Assert.Equal(0f, OverlayController.GetCurrentOverlayColor().a);
+        }
+
+        [Fact]
+        public void Phase1OpensWithTheWhirlpoolThenSlicesAndPumps()
+        {
+            Fight();
+            Assert.Equal(0, Floaty.GetComponent<AnimatorPhaseAssignment>().Phase);
+            Assert.IsType<Boss3Whirlpool>(Floaty.Attacker.CurrentAttack);
+            var seen = Attacks(1800);
+            Assert.True(Assignment.CurrWhirlpool);
+            Assert.Equal(new[] { typeof(Boss3Whirlpool), typeof(Boss3Slice), typeof(Boss3Hydropump) }.ToHashSet(), seen);
+        }
+
+        [Fact]
+        public void Phase2Below70PercentDropsTheWhirlpoolForRootsAndMinions()
+        {
+            Fight();
+            StepWhile(() => !Assignment.CurrWhirlpool, 200);
+            var pool = Assignment.CurrWhirlpool;
+            Hurt(141);
+            Assert.IsType<Boss3Phase1>(State);
+            Hurt(139);
+            Assert.IsType<Boss3Phase2>(State);
+            Assert.False(pool);
+            Assert.Equal(1, Floaty.GetComponent<AnimatorPhaseAssignment>().Phase);
+            var seen = Attacks(1500);
+            Assert.Equal(new[] { typeof(Boss3RootSlam), typeof(Boss3MinionSpawn) }.ToHashSet(), seen);
+        }
+
+        [Fact]
+        public void Phase3Below40PercentBlazesAndThrowsFireFromTheEdges()
+        {
+            Fight();
+            Hurt(79);
+            Assert.IsType<Boss3Phase3>(State);
+            Assert.Equal(2, Floaty.GetComponent<AnimatorPhaseAssignment>().Phase);
+            var seen = Attacks(3000);
+            Assert.Equal(new[] { typeof(Boss3Trailblazer), typeof(Boss3Hadouken) }.ToHashSet(), seen);
+        }
+
+        [Fact]
+        public void WeakPhaseBelow10PercentSlapsOnlyWhenAnEnemyIsNear()
+        {
+            Fight();
+            Hurt(19);
+            Assert.IsType<Boss3WeakPhase>(State);
+            Assert.Equal(2f, Floaty.MoveSpeed);
+            Floaty.transform.position = new Vector3(-13, 0);
+            Player.transform.position = new Vector3(13, 0);
+            Assert.Empty(Attacks(600));
+            Player.transform.position = Floaty.transform.position + new Vector3(3, 0);
+            Assert.Equal(new[] { typeof(Boss3WeakSlap) }.ToHashSet(), Attacks(600));
+            Assert.True(Player.Health.CurrentHealth < 100);
+        }
+
+        [Fact]
+        public void HydropumpBeamBurnsThePlayerItAimedAt()
+        {
+            Quiet();
+            Player.transform.position = new Vector3(8, -4);
+            Begin(Boss3AttackAssignment.AttackIndex.Hydropump);
+            Step(115);
+            Assert.Equal(100, Player.Health.CurrentHealth);
+            StepWhile(() => Floaty.Attacker.CurrentAttack, 200);
+            // 10 a second for the 1.5 s beam.
+            Assert.InRange(Player.Health.CurrentHealth, 84, 87);
+        }
+
+        [Fact]
+        public void HadoukenFireballsReachThePlayer()
+        {
+            Quiet();
+            Player.transform.position = new Vector3(6, 2);
+            Begin(Boss3AttackAssignment.AttackIndex.Hadouken);
+            StepWhile(() => Floaty.Attacker.CurrentAttack, 200);
+            Assert.False(Floaty.Attacker.CurrentAttack);
+            Assert.Contains(Player.Health.CurrentHealth, new[] { 97f, 94f, 91f });
+        }
+
+        [Fact]
+        public void RootsRiseUnderThePlayersAndMinionsJoinFloatysTeam()
+        {
+            Quiet();
+            Begin(Boss3AttackAssignment.AttackIndex.RootSlam);
+            var slam = (Boss3RootSlam)Floaty.Attacker.CurrentAttack;
+            Step(2 * 60 + 15);
+            Assert.Equal(96, Player.Health.CurrentHealth);
+            var root = Assert.Single(slam.SpawnedRoots);
+            Assert.Equal((Vector2)Player.transform.position, (Vector2)root.transform.position);
+            StepWhile(() => Floaty.Attacker.CurrentAttack, 200);
+            Assert.False(root);
+
+            Begin(Boss3AttackAssignment.AttackIndex.MinionSpawn);
+            StepWhile(() => Floaty.Attacker.CurrentAttack, 300);
+            var minions = UnityEngine.Object.FindObjectsOfType<PlayerController>().Where(p => p.name.StartsWith("Boss3Minion")).ToList();
+            Assert.Equal(4, minions.Count);
+            Assert.All(minions, m => Assert.Equal(Team.Enemy, m.Team));
+        }
+
+        [Fact]
+        public void SliceVanishesThenLungesThroughThePlayer()
+        {
+            Quiet();
+            Player.transform.position = new Vector3(5, 2);
+            Begin(Boss3AttackAssignment.AttackIndex.Slice);
+            var sprite = Floaty.Anim.Anim;
+            Step(20);
+            Assert.Equal(0f, sprite.GetComponent<SpriteRenderer>().color.a);
+            Assert.False(sprite.GetComponent<CapsuleCollider2D>().enabled);
+            StepWhile(() => Floaty.Attacker.CurrentAttack, 200);
+            Assert.Equal(95, Player.Health.CurrentHealth);
+            Assert.True(Floaty.transform.position.x > 5);
+            Assert.Equal(1f, sprite.GetComponent<SpriteRenderer>().color.a);
+        }
+
+        [Fact]
+        public void FloatyDeathSaysFarewellLeavesTheCorpseAndOpensThePortal()
+        {
+            Fight();
+            var sprite = Floaty.Anim.Anim;
+            Floaty.Health.TakeDamage(new DamageInfo { BaseAmount = 1000 });
+            Assert.IsType<Dialogue.Scripts.Floaty.FloatyDeathDialogue>(DialogueManager.Instance.Active);
+            var refs = FinalCutsceneReferences.Instance;
+            var portalTrack = refs.Portal.GetComponent<CameraTrackTarget>();
+            Advance(() => Log.Contains("[Dialogue] Farewell..."));
+            Assert.DoesNotContain(Player.GetComponent<CameraTrackTarget>(), CameraTrackTarget.Targets);
+            Advance(() => !DialogueManager.Instance.Active);
+            Assert.False(refs.Floaty);
+            Assert.True(sprite);
+            Assert.True(sprite.GetBool("Dead"));
+            Assert.Equal(1, QuestManager.GetQuestStage("FLOATY_VICTORY"));
+            Assert.True(refs.Portal.isPlaying);
+            Assert.Contains(portalTrack, CameraTrackTarget.Targets);
+            Assert.Contains(Player.GetComponent<CameraTrackTarget>(), CameraTrackTarget.Targets);
         }
     }
 }
