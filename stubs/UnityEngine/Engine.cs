@@ -300,6 +300,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+                // As Unity: every component's OnDisable runs (siblings still alive) before any is destroyed.
+                foreach (var c in go.components.ToArray()) DisableComponent(c);
                 foreach (var c in go.components.ToArray()) DestroyComponent(c);
                 go._destroyed = true;
                 go.transform.parent?.children.Remove(go.transform);
