@@ -29,6 +29,8 @@ public class CheatsScript : SingletonBehavior<CheatsScript>
         if (Input.GetKey(KeyCode.RightShift) && Input.GetKey(KeyCode.K) && Input.GetKeyDown(KeyCode.P))
         {
             CheatsEnabled = !CheatsEnabled;
+            // The same P press must not also toggle immortality below.
+            return;
         }
         if (CheatsEnabled)
         {
