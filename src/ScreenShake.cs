@@ -47,7 +47,7 @@ public static class ScreenShake
         get
         {
             Vector3 offset = Vector3.zero;
-            Impulses.RemoveAll(i => i.Strength * Mathf.Exp(-i.Decay * (Time.time - i.Start)) < 0.001f);
+            Impulses.RemoveAll(i => i.Start > Time.time || i.Strength * Mathf.Exp(-i.Decay * (Time.time - i.Start)) < 0.001f);
             foreach (var i in Impulses)
             {
                 float age = Time.time - i.Start;
