@@ -119,7 +119,8 @@ namespace Dialogue
                     ResponseButtons[selected].Select();
                     Debug.Log($"[Dialogue] > {responses[selected].Text}");
                 }
-                if (ConfirmPressed())
+                // A button clicked this frame (a pad's A through EnsureUIIsSelected) wins.
+                if (ConfirmPressed() && _clicked < 0)
                     _clicked = selected;
             }
             int chosen = _clicked;
