@@ -95,6 +95,26 @@ namespace Play
             bounds.Bounds = new Bounds(center, new Vector3(size.x + 2, size.y + 2, 2000));
         }
 
+        /// <summary>
+        /// Ends a boss level: LevelEnd on the boss (quest keys {questPrefix}VICTORY / DEFEAT) and
+        /// LevelEndUI's victory and defeat banners. Call it from the boss level's builder once the
+        /// boss exists, e.g. LevelEndUI(boss, "BOSS1_").
+        /// </summary>
+        public static LevelEnd LevelEndUI(PlayerController boss, string questPrefix)
+        {
+            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
+            end.Boss = boss;
+            end.QuestPrefix = questPrefix;
+            var canvas = new GameObject("LevelEndUI");
+            canvas.SetActive(false);
+            canvas.AddComponent<Canvas>();
+            var ui = canvas.AddComponent<LevelEndUI>();
+            ui.VictoryGraphics.Add(Object("Victory", Vector3.zero, canvas.transform).AddComponent<UnityEngine.UI.Image>());
+            ui.DefeatGraphics.Add(Object("Defeat", Vector3.zero, canvas.transform).AddComponent<UnityEngine.UI.Image>());
+            canvas.SetActive(true);
+            return end;
+        }
+
         private static void MainMenu()
         {
             Camera();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using XInputDotNetPure;
 
 namespace Play
 {
@@ -65,19 +66,75 @@ namespace Play
                     case "hold":
                         Hold(words.Skip(1).Take(words.Length - 2), int.Parse(words[words.Length - 1]));
                         break;
+                    case "pad":
+                        Pad((PlayerIndex)int.Parse(words[1]), words[2], words.Skip(3).ToArray());
+                        break;
                     case "screen":
                         Console.Write(ScreenReport.Describe());
                         break;
                     default:
-                        Console.Error.WriteLine($"Unknown command {words[0]}: use hold KEY.. FRAMES, press KEY.., wait FRAMES, screen, quit");
+                        Console.Error.WriteLine($"Unknown command {words[0]}: use hold KEY.. FRAMES, press KEY.., wait FRAMES, pad N connect|press BUTTON..|hold BUTTON.. FRAMES|stick left|right X Y, screen, quit");
                         break;
                 }
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidOperationException)
             {
                 Console.Error.WriteLine($"Bad command '{line}': {e.Message}");
             }
             return true;
+        }
+
+        /// <summary>
+        /// Gamepad N (0-3): connect; press/hold buttons (A, B, X, Y, Start, Back, LeftBumper,
+        /// RightBumper, LeftTrigger, RightTrigger, DPadUp, DPadDown, DPadLeft, DPadRight); set a stick.
+        /// </summary>
+        private static void Pad(PlayerIndex pad, string verb, string[] args)
+        {
+            var state = GamePad.GetState(pad);
+            if (verb == "connect")
+            {
+                GamePad.Connect(pad);
+                return;
+            }
+            if (!state.IsConnected)
+                throw new InvalidOperationException($"pad {(int)pad} is not connected (use pad {(int)pad} connect)");
+            if (verb == "stick")
+            {
+                var value = new GamePadThumbSticks.StickValue { X = float.Parse(args[1]), Y = float.Parse(args[2]) };
+                if (args[0] == "right")
+                    state.ThumbSticks.Right = value;
+                else
+                    state.ThumbSticks.Left = value;
+                GamePad.SetState(pad, state);
+                return;
+            }
+            int frames = verb == "hold" ? int.Parse(args[args.Length - 1]) : 1;
+            var held = state;
+            foreach (var button in verb == "hold" ? args.Take(args.Length - 1) : args)
+            {
+                var p = ButtonState.Pressed;
+                switch (button)
+                {
+                    case "A": held.Buttons.A = p; break;
+                    case "B": held.Buttons.B = p; break;
+                    case "X": held.Buttons.X = p; break;
+                    case "Y": held.Buttons.Y = p; break;
+                    case "Start": held.Buttons.Start = p; break;
+                    case "Back": held.Buttons.Back = p; break;
+                    case "LeftBumper": held.Buttons.LeftShoulder = p; break;
+                    case "RightBumper": held.Buttons.RightShoulder = p; break;
+                    case "LeftTrigger": held.Triggers.Left = 1; break;
+                    case "RightTrigger": held.Triggers.Right = 1; break;
+                    case "DPadUp": held.DPad.Up = p; break;
+                    case "DPadDown": held.DPad.Down = p; break;
+                    case "DPadLeft": held.DPad.Left = p; break;
+                    case "DPadRight": held.DPad.Right = p; break;
+                    default: throw new ArgumentException($"unknown pad button {button}");
+                }
+            }
+            GamePad.SetState(pad, held);
+            Engine.Step(frames);
+            GamePad.SetState(pad, state);
         }
 
         private static void Hold(IEnumerable<string> keys, int frames)

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -42,6 +43,15 @@ namespace Play
                 sb.AppendLine($"  text {PathOf(text.transform)}: {text.text}");
             foreach (var image in Object.FindObjectsOfType<Image>().Where(i => i.enabled))
                 sb.AppendLine($"  image {PathOf(image.transform)}: fill {image.fillAmount:F2} alpha {image.color.a:F2}");
+            var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected)
+                sb.AppendLine($"  selected {PathOf(selected.transform)}");
+            var pool = GameObject.Find("[SoundPool] Root");
+            if (pool)
+            {
+                var sources = pool.GetComponentsInChildren<AudioSource>(true);
+                sb.AppendLine($"  sound pool: {sources.Length} sources, playing: {string.Join(", ", sources.Where(s => s.isPlaying).Select(s => s.clip.name))}");
+            }
             foreach (var label in GUI.Labels)
                 sb.AppendLine($"  gui: {label}");
             return sb.ToString();
