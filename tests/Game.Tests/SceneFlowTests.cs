@@ -1,6 +1,5 @@
 using System.Linq;
 using Conditions;
-using InputSystem.XboxGamepad;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,12 +10,19 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class SceneFlowTests : GameTest
+    public class SceneFlowTests : GameTest, System.IDisposable
     {
-        public SceneFlowTests()
+        public SceneFlowTests() => Dispose();
+
+        /// <summary>
+        /// Pads and quest keys outlive the engine's reset: leave none behind.
+        /// </summary>
+        public void Dispose()
         {
             for (int i = 0; i < 4; i++)
                 GamePad.Connect((PlayerIndex)i, false);
+            foreach (var key in new[] { "BOSS0_VICTORY", "BOSS1_VICTORY", "BOSS2_DEFEAT", "TEST_GATE", "MQ_FIREBOSS_CONVO" })
+                QuestManager.SetQuestStage(key, -1);
         }
 
         private static PlayerController Player => PlayerManager.GetAllPlayers().First();
@@ -40,19 +46,12 @@ namespace Game.Tests
 
         private static Image Banner(string name) => Object.FindObjectsOfType<Image>().SingleOrDefault(i => i.name == name);
 
-        private static void PadHold(int frames, params XboxButton[] buttons)
+        /// <summary>
+        /// Pad 0, through Play's pad command; a press lasts one frame, then one more passes.
+        /// </summary>
+        private static void Pad(string command)
         {
-            var state = GamePad.GetState(PlayerIndex.One);
-            var held = state;
-            foreach (var b in buttons)
-            {
-                if (b == XboxButton.A) held.Buttons.A = ButtonState.Pressed;
-                if (b == XboxButton.B) held.Buttons.B = ButtonState.Pressed;
-                if (b == XboxButton.DPadDown) held.DPad.Down = ButtonState.Pressed;
-            }
-            GamePad.SetState(PlayerIndex.One, held);
-            Step(frames);
-            GamePad.SetState(PlayerIndex.One, state);
+            Play.Program.Run("pad 0 " + command);
             Step();
         }
 
@@ -105,7 +104,6 @@ namespace Game.Tests
         [Fact]
         public void EveryPlayerDeadCountsOneDefeatPerAttempt()
         {
-            int before = Mathf.Max(QuestManager.GetQuestStage("BOSS2_DEFEAT"), 0);
             for (int attempt = 1; attempt <= 2; attempt++)
             {
                 var boss = BossLevel("BOSS2_");
@@ -115,7 +113,7 @@ namespace Game.Tests
                 Step(30);
                 Assert.True(Banner("Defeat").color.a > 0);
                 Assert.Null(Banner("Victory"));
-                Assert.Equal(before + attempt, QuestManager.GetQuestStage("BOSS2_DEFEAT"));
+                Assert.Equal(attempt, QuestManager.GetQuestStage("BOSS2_DEFEAT"));
                 Load(GameLevels.MainMenu);
             }
         }
@@ -214,16 +212,16 @@ namespace Game.Tests
         {
             Load(GameLevels.MainMenu);
             Play.Levels.Players(Vector3.zero);
-            GamePad.Connect(PlayerIndex.One);
+            Pad("connect");
             Step();
             DialogueManager.StartDialogue("FIREBOSS", Player);
             Step(4 * 60);
-            PadHold(1, XboxButton.A);
+            Pad("press A");
             Step(2);
             Assert.Equal("Response1", EventSystem.current.currentSelectedGameObject.name);
-            PadHold(1, XboxButton.DPadDown);
+            Pad("press DPadDown");
             Assert.Equal("Response2", EventSystem.current.currentSelectedGameObject.name);
-            PadHold(1, XboxButton.A);
+            Pad("press A");
             Assert.Contains("[Dialogue] chose: You...  You can speak?", Log);
         }
 
@@ -238,12 +236,12 @@ namespace Game.Tests
             int clicked = 0, cancelled = 0;
             ok.onClick.AddListener(() => clicked++);
             cancel.onClick.AddListener(() => cancelled++);
-            GamePad.Connect(PlayerIndex.One);
+            Pad("connect");
             Step();
             Assert.Equal(ok.gameObject, EventSystem.current.currentSelectedGameObject);
-            PadHold(1, XboxButton.B);
+            Pad("press B");
             Assert.Equal((0, 1), (clicked, cancelled));
-            PadHold(3, XboxButton.A);
+            Pad("hold A 3");
             Assert.Equal((1, 1), (clicked, cancelled));
         }
 
