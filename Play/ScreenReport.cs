@@ -27,6 +27,8 @@ namespace Play
                     sb.Append($" endurance {pc.EnduranceComponent.CurrentEndurance:0.##}/{pc.EnduranceComponent.BaseEndurance:0.##}");
                 if (pc.PlayerAssignment)
                     sb.Append($" element {pc.PlayerAssignment.SelectedMagicType} ammo {pc.PlayerAssignment.AmmoCount}/{pc.PlayerAssignment.MaxAmmo}");
+                if (pc.Attacker && pc.Attacker.PeekOverridenDamageType(DamageType.Count) != DamageType.Count)
+                    sb.Append($" enchanted {pc.Attacker.PeekOverridenDamageType(DamageType.Count)}");
                 if (pc.Attacker && pc.Attacker.CurrentAttack)
                     sb.Append($" attack {pc.Attacker.CurrentAttack.AttackName}");
                 if (pc.Input is BossInputController boss && boss.Machine.Current)

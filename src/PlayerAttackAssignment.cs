@@ -35,6 +35,9 @@ public class PlayerAttackAssignment : AttackAssignment
             _selectedMagicType = value;
             if (Player && Player.Health)
                 Player.Health.DamageTakenMultiplier = DefenseMultiplier;
+            var card = PlayerStatusUIManager.GetPlayerUI(Player);
+            if (card)
+                card.UpdateEnchantUI(value);
         }
     }
 
