@@ -1,5 +1,4 @@
 using System.Linq;
-using AI;
 using Dialogue;
 using InputSystem.XboxGamepad;
 using UnityEngine;
@@ -99,18 +98,17 @@ namespace Game.Tests
         [Fact]
         public void AltPSwapsABossBetweenItsAIAndTheKeyboardKeepingTheAIState()
         {
-            Arena();
-            var boss = Dummy.GetComponent<PlayerController>();
-            boss.gameObject.AddComponent<MovementComponent>();
-            boss.gameObject.AddComponent<DebugPossessWithKeyboard>();
-            var machine = boss.gameObject.AddComponent<BossInputController>().Machine;
-            var state = machine.AddState<BossAIState>();
-            machine.SetState(state);
-            Step(1);
+            Load(GameLevels.DemoLevel);
+            Step(5);
+            var boss = Object.FindObjectsOfType<PlayerController>().Single(p => p.Team == Team.Enemy);
+            var machine = boss.GetComponent<BossInputController>().Machine;
+            var state = machine.Current;
             Hold(1, KeyCode.LeftAlt, KeyCode.P);
+            Step(1);
+            float x = boss.transform.position.x;
             Hold(60, KeyCode.D);
             Assert.IsType<KeyboardInputComponent>(boss.Input);
-            Assert.Equal(3 + 5f, boss.transform.position.x, 0.2);
+            Assert.Equal(boss.MoveSpeed, boss.transform.position.x - x, 0.2);
             Hold(1, KeyCode.RightAlt, KeyCode.P);
             Step(1);
             var ai = Assert.IsType<BossInputController>(boss.Input);
