@@ -47,7 +47,6 @@ namespace Game.Tests
     /// </summary>
     public class KitTests : ArenaTest
     {
-
         [Fact]
         public void SwordStabsAndSlashesWhatItTouches()
         {
@@ -85,6 +84,7 @@ namespace Game.Tests
             var shot = Object.FindObjectOfType<Projectile>();
             Assert.Equal(1, pc.PlayerAssignment.AmmoCount);
             Assert.Equal(DamageType.Water, shot.Type);
+            Assert.Equal(1, shot.transform.right.x, 3);
             Assert.Same(pc.PlayerAssignment.WaterProj, shot.GetComponentInChildren<SpriteRenderer>().sprite);
             Step(20);
             Assert.False(shot);
