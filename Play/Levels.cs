@@ -76,6 +76,18 @@ namespace Play
         }
 
         /// <summary>
+        /// The players' status cards. Call it after Players(): the setup subscribes to SpawnPlayers.
+        /// </summary>
+        public static PlayerStatusUISetup StatusUI()
+        {
+            var go = new GameObject("StatusUI");
+            go.AddComponent<Canvas>();
+            var setup = go.AddComponent<PlayerStatusUISetup>();
+            setup.Prefab = Resources.Load<GameObject>("Prefabs/IngameUI/PlayerStatusCard");
+            return setup;
+        }
+
+        /// <summary>
         /// "World" walls around the arena (inner size), and camera bounds a little outside them.
         /// </summary>
         public static void Walls(Vector2 center, Vector2 size)
@@ -93,6 +105,26 @@ namespace Play
             Wall("West", center - new Vector2(size.x / 2 + 0.5f, 0), new Vector2(1, size.y + 2));
             var bounds = root.AddComponent<CameraBounds>();
             bounds.Bounds = new Bounds(center, new Vector3(size.x + 2, size.y + 2, 2000));
+        }
+
+        /// <summary>
+        /// Ends a boss level: LevelEnd on the boss (quest keys {questPrefix}VICTORY / DEFEAT) and
+        /// LevelEndUI's victory and defeat banners. Call it from the boss level's builder once the
+        /// boss exists, e.g. LevelEndUI(boss, "BOSS1_").
+        /// </summary>
+        public static LevelEnd LevelEndUI(PlayerController boss, string questPrefix)
+        {
+            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
+            end.Boss = boss;
+            end.QuestPrefix = questPrefix;
+            var canvas = new GameObject("LevelEndUI");
+            canvas.SetActive(false);
+            canvas.AddComponent<Canvas>();
+            var ui = canvas.AddComponent<LevelEndUI>();
+            ui.VictoryGraphics.Add(Object("Victory", Vector3.zero, canvas.transform).AddComponent<UnityEngine.UI.Image>());
+            ui.DefeatGraphics.Add(Object("Defeat", Vector3.zero, canvas.transform).AddComponent<UnityEngine.UI.Image>());
+            canvas.SetActive(true);
+            return end;
         }
 
         private static void MainMenu()
