@@ -12,8 +12,10 @@ namespace Play
         private static void HubLevel()
         {
             Camera();
-            Walls(new Vector2(0, 0), new Vector2(24, 14));
+            // The room reaches up to where the tutorial parks its Shadow Guardian, (0, 20).
+            Walls(new Vector2(0, 7), new Vector2(30, 30));
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            StatusUI();
 
             var floaty = Object("Floaty", new Vector3(0, 1));
             var pc = floaty.AddComponent<PlayerController>();
@@ -24,6 +26,16 @@ namespace Play
 
             var tutorial = new GameObject("TutorialAssets").AddComponent<TutorialAssetComponent>();
             tutorial.Floaty = pc;
+
+            // The Shadow Guardian: the demo boss kept asleep under an inactive holder, set up for the
+            // tutorial (no AI phases, no totem shield); the tutorial wakes copies of it.
+            var holder = new GameObject("TutorialBossTemplate");
+            holder.SetActive(false);
+            var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(DemoBossPrefab), holder.transform);
+            boss.name = "Shadow Guardian";
+            boss.GetComponent<DemoBossAttackAssignment>().isTutorial = true;
+            boss.GetComponent<ImmortalUntilDamagedByType>().enabled = false;
+            tutorial.TutorialBoss = boss;
         }
     }
 }

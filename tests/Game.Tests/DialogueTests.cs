@@ -12,11 +12,15 @@ namespace Game.Tests
     /// <summary>
     /// Floaty's conversations in the hub, driven with the keyboard as a player would.
     /// </summary>
-    public class DialogueTests : GameTest
+    public class DialogueTests : GameTest, IDisposable
     {
-        public DialogueTests()
+        public DialogueTests() => Dispose();
+
+        /// <summary>
+        /// Quest progress is kept for the whole run: each test starts from none and leaves none.
+        /// </summary>
+        public void Dispose()
         {
-            // Quest progress is kept for the whole run, so each test starts from none.
             ((Dictionary<string, int>)typeof(QuestManager).GetField("Stages", BindingFlags.NonPublic | BindingFlags.Static)
                 .GetValue(null)).Clear();
         }
@@ -39,12 +43,12 @@ namespace Game.Tests
 
         /// <summary>
         /// Confirms through the text; at each choice of more than one response moves down
-        /// picks[n] times first. Returns when the dialogue ends or leaves text (for an exercise).
+        /// picks[n] times first. Returns when the dialogue ends or until() holds.
         /// </summary>
-        protected void Converse(params int[] picks)
+        protected void Converse(Func<bool> until, params int[] picks)
         {
             int choice = 0;
-            for (int i = 0; i < 2000 && DialogueManager.Instance.Active; i++)
+            for (int i = 0; i < 3000 && DialogueManager.Instance.Active && !until(); i++)
             {
                 Step(2);
                 if (Window.ResponseWindow.activeInHierarchy)
@@ -61,10 +65,10 @@ namespace Game.Tests
                 }
                 else if (Window.TextWindow.activeInHierarchy)
                     Hold(1, KeyCode.Return);
-                else if (choice == picks.Length && !Window.gameObject.activeInHierarchy)
-                    return;
             }
         }
+
+        protected void Converse(params int[] picks) => Converse(() => false, picks);
 
         private bool Said(string text) => Log.Any(l => l.Contains(text));
 
@@ -91,7 +95,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DefeatBringsTheTotemHintAndCanRepeatTheTutorialOffer()
+        public void DefeatGivesTheTotemHintBeforeTheRetry()
         {
             QuestManager.SetQuestStage("MQ_GAMESTART", 10);
             QuestManager.SetQuestStage("BOSS0_DEFEAT", 0);
@@ -147,6 +151,103 @@ namespace Game.Tests
             Assert.Throws<EntryPointNotFoundException>(() => DialogueManager.StartDialogue("NOBODY", Player));
             TalkToFloaty();
             Assert.Throws<InvalidOperationException>(() => DialogueManager.StartDialogue("GAMESTART", Player));
+        }
+
+        /// <summary>
+        /// Talks on until Floaty shows the overlay of the next exercise.
+        /// </summary>
+        private void Lesson(string overlay)
+        {
+            int seen = Log.Count(l => l.StartsWith("[Overlay] " + overlay));
+            Converse(() => Log.Count(l => l.StartsWith("[Overlay] " + overlay)) > seen);
+            Assert.False(Window.gameObject.activeInHierarchy);
+        }
+
+        private static PlayerController Guardian => UnityEngine.Object.FindObjectOfType<DemoBossAttackAssignment>().Player;
+
+        /// <summary>
+        /// Stabs upward at the Guardian (walking up to it first) while done() is false.
+        /// </summary>
+        private void StabGuardianUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 200 && !done(); i++)
+            {
+                while (Guardian.transform.position.y - Player.transform.position.y > 3)
+                    Hold(5, KeyCode.W);
+                while (Player.Endurance < 6)
+                    Step(5);
+                Hold(2, KeyCode.W);
+                Hold(2, KeyCode.W, KeyCode.K);
+                Step(30);
+            }
+        }
+
+        [Fact]
+        public void TutorialTeachesEveryLessonWithRealInputs()
+        {
+            TalkToFloaty();
+            Converse(() => Log.Any(l => l.Contains("Movement is controlled")), 0, 1);
+            Assert.Equal(1, QuestManager.GetQuestStage("TUTORIAL_ACTIVE"));
+            Assert.Equal(new Vector3(100, 1), TutorialAssetComponent.Instance.Floaty.transform.position);
+
+            Lesson("<b>Left Stick</b> to Move");
+            var start = Player.transform.position;
+            Hold(10, KeyCode.D);
+
+            // The first drill is not dodged: the lesson repeats.
+            Lesson("<b>Left Stick + LB</b> to Dash");
+            Assert.Equal(start, Player.transform.position);
+            Assert.Equal(DamageType.Fire, Player.PlayerAssignment.SelectedMagicType);
+            Lesson("<b>Left Stick + LB</b> to Dash");
+            Assert.True(Said("You didn't successfully evade!  Try again!"));
+            Assert.True(Player.Health.CurrentHealth < Player.Health.BaseHealth);
+            Step(65);
+            Hold(3, KeyCode.D, KeyCode.Space);
+
+            Lesson("<b>Right Trigger</b> for Sword");
+            Assert.Equal(Player.Health.BaseHealth, Player.Health.CurrentHealth);
+            StabGuardianUntil(() => Player.PlayerAssignment.AmmoCount == Player.PlayerAssignment.MaxAmmo);
+
+            Lesson("<b>Right Bumper + Left Stick/Right Stick</b> to <b>Cast Projectile</b>");
+            for (int i = 0; i < 5; i++)
+            {
+                Hold(2, KeyCode.UpArrow, KeyCode.J);
+                Step(20);
+            }
+            Assert.Equal(0, Player.PlayerAssignment.AmmoCount);
+
+            Lesson("<b>X</b> for Fire");
+            Assert.Equal(DamageType.Water, Player.PlayerAssignment.SelectedMagicType);
+            Hold(1, KeyCode.Z);
+
+            Lesson("Fire increases <b>damage</b>");
+            StabGuardianUntil(() => !Guardian.Health.IsAlive);
+
+            Lesson("<b>Y</b> for Water");
+            Hold(1, KeyCode.X);
+
+            Lesson("Water increases <b>speed</b>");
+            Hold(170, KeyCode.D);
+
+            Lesson("<b>B</b> for Earth");
+            Hold(1, KeyCode.C);
+            Step(200);
+            Assert.Equal(Player.Health.BaseHealth, Player.Health.CurrentHealth);
+
+            Lesson("<b>Fully recharge your stamina");
+            Assert.True(Player.Health.CurrentHealth < Player.Health.BaseHealth);
+            Assert.True(Player.Endurance < 5);
+            Hold(1, KeyCode.X);
+
+            Converse(0);
+            Assert.True(Said("You can pause the game at any time"));
+            Assert.True(Said("The first Guardian is through the door to the north west."));
+            Assert.Single(Log, l => l.Contains("didn't successfully"));
+            Assert.Equal(0, QuestManager.GetQuestStage("TUTORIAL_ACTIVE"));
+            Assert.Equal(10, QuestManager.GetQuestStage("MQ_GAMESTART"));
+            Assert.Equal(new Vector3(0, 1), TutorialAssetComponent.Instance.Floaty.transform.position);
+            Assert.Empty(PlayerManager.GetEnemiesOf(Team.Player));
+            Assert.False(OverlayTextManager.Instance);
         }
     }
 }
