@@ -1153,7 +1153,7 @@ namespace Dialogue.Scripts.Floaty
                 {
                     yield return ShowText("You have completed all of the content currently in the game.  If you would like to repeat a boss fight, enter their arena and walk into the green box that says \"Reset Boss\"");
 
-                    yield return ShowText("Talk to me if you would like to reset, or just use the pause menu.  Or just walk away from the computer.  Your have so many options!");
+                    yield return ShowText("Talk to me if you would like to reset, or just use the pause menu.  Or just walk away from the computer.  You have so many options!");
                 }
                 else
                 {
