@@ -431,7 +431,8 @@ namespace AI.Boss1
 
             var closestPoint = PositionForMove;
 
-            if (_playerCount <= 0)
+            // An attack chosen from any distance (infinite IdealDistance) fires where the boss stands.
+            if (_playerCount <= 0 || float.IsInfinity(DesiredDistance))
             {
                 return Vector2.zero;
             }
