@@ -7,14 +7,15 @@ namespace Play
         public const string Boss1Prefab = "Prefabs/Bosses/Boss1";
 
         /// <summary>
-        /// The fire Guardian's arena: the boss in the middle, the players below it, "World" walls
-        /// that phase 2 aims at, and the level end for the boss.
+        /// The fire Guardian's arena: the boss in the middle, the players below it with their status
+        /// cards, "World" walls that phase 2 aims at, and the level end for the boss.
         /// </summary>
         private static void Boss1Room()
         {
             Camera();
             Walls(Vector2.zero, new Vector2(40, 24));
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            StatusUI();
             var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(Boss1Prefab));
             boss.name = "Boss1";
             // The corner and firestorm points belong to the room, not to the moving boss.
