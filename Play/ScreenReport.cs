@@ -38,6 +38,8 @@ namespace Play
             var cam = Object.FindObjectOfType<Camera>();
             if (cam)
                 sb.AppendLine($"  camera at ({cam.transform.position.x:F2}, {cam.transform.position.y:F2}) size {cam.orthographicSize:F2}");
+            foreach (var music in Object.FindObjectsOfType<AudioSource>().Where(a => a.loop && a.isPlaying))
+                sb.AppendLine($"  music {music.clip.name}");
             foreach (var text in Object.FindObjectsOfType<TextMeshProUGUI>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
                 sb.AppendLine($"  text {PathOf(text.transform)}: {text.text}");
             foreach (var image in Object.FindObjectsOfType<Image>().Where(i => i.enabled))
