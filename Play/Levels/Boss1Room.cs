@@ -8,7 +8,7 @@ namespace Play
 
         /// <summary>
         /// The fire Guardian's arena: the boss in the middle, the players below it with their status
-        /// cards, "World" walls that phase 2 aims at, and the level end for the boss.
+        /// cards, "World" walls that phase 2 aims at, and the level end with its banners.
         /// </summary>
         private static void Boss1Room()
         {
@@ -20,9 +20,7 @@ namespace Play
             boss.name = "Boss1";
             // The corner and firestorm points belong to the room, not to the moving boss.
             boss.transform.Find("Arena").SetParent(null);
-            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
-            end.Boss = boss.GetComponent<PlayerController>();
-            end.QuestPrefix = "BOSS1_";
+            LevelEndUI(boss.GetComponent<PlayerController>(), "BOSS1_");
         }
     }
 }
