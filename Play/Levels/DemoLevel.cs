@@ -14,6 +14,11 @@ namespace Play
         {
             Camera();
             Walls(Vector2.zero, new Vector2(32, 20));
+            // The punch hovers 4.5 units above its target, through walls: a deep north wall pushes
+            // the boss back into the arena when it ends up there.
+            var north = GameObject.Find("North").GetComponent<BoxCollider2D>();
+            north.size = new Vector2(60, 10);
+            north.transform.position += new Vector3(0, 4.5f);
             var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(DemoBossPrefab), new Vector3(0, 5), Quaternion.identity);
             boss.name = "DemoBoss";
 
@@ -21,7 +26,8 @@ namespace Play
             // death lands that hit.
             var totem = Object("Totem", new Vector3(-13, 7));
             totem.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
-            totem.AddComponent<HealthComponent>().BaseHealth = 20;
+            var health = totem.AddComponent<HealthComponent>();
+            health.BaseHealth = health.CurrentHealth = 20;
             var shield = boss.GetComponent<ImmortalUntilDamagedByType>();
             var death = totem.AddComponent<DeathComponent>();
             death.DestroyOnDeath = true;

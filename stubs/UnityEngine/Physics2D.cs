@@ -133,6 +133,9 @@ namespace UnityEngine
                 float ox = Math.Min(ba.max.x, bb.max.x) - Math.Max(ba.min.x, bb.min.x);
                 float oy = Math.Min(ba.max.y, bb.max.y) - Math.Max(ba.min.y, bb.min.y);
                 if (ox <= 0 || oy <= 0) continue;
+                // The way out on each axis, past the far edge when one contains the other.
+                ox = ba.center.x >= bb.center.x ? bb.max.x - ba.min.x : ba.max.x - bb.min.x;
+                oy = ba.center.y >= bb.center.y ? bb.max.y - ba.min.y : ba.max.y - bb.min.y;
                 var push = ox < oy
                     ? new Vector2(ba.center.x >= bb.center.x ? ox : -ox, 0)
                     : new Vector2(0, ba.center.y >= bb.center.y ? oy : -oy);

@@ -229,6 +229,8 @@ namespace Attacks.Boss0
             WindingUp = false;
             CoolingDown = false;
             HideLaser();
+            // Cleared as the punch clears its own, so the next laser picks a fresh enemy.
+            Target = null;
         }
 
         public override void Update()
