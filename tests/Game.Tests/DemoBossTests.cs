@@ -250,12 +250,16 @@ namespace Game.Tests
             off.SetActive(false);
             var template = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(Play.Levels.DemoBossPrefab), off.transform);
             template.GetComponent<DemoBossAttackAssignment>().isTutorial = true;
+            template.GetComponent<ImmortalUntilDamagedByType>().enabled = false;
             var copy = UnityEngine.Object.Instantiate(template);
             copy.transform.position = new Vector3(-10, 0);
             var state = ((BossInputController)copy.GetComponent<PlayerController>().Input).Machine.Current;
             Assert.Equal(typeof(BossAIState), state.GetType());
             Seconds(5);
             Assert.Equal(new Vector3(-10, 0), copy.transform.position);
+            var health = copy.GetComponent<HealthComponent>();
+            health.TakeDamage(new DamageInfo { BaseAmount = 10 });
+            Assert.Equal(290, health.CurrentHealth);
         }
     }
 }
