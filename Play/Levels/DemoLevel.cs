@@ -7,8 +7,8 @@ namespace Play
         public const string DemoBossPrefab = "Prefabs/Bosses/DemoBoss";
 
         /// <summary>
-        /// The first Guardian's arena: the boss, the totem that feeds its shield, the players, the
-        /// level end.
+        /// The first Guardian's arena: the boss, the totem that feeds its shield, the players and
+        /// their cards, the level end.
         /// </summary>
         private static void DemoLevel()
         {
@@ -34,9 +34,8 @@ namespace Play
             death.OnDeath += () => shield.BlocksHit(new DamageInfo { Type = shield.Type });
 
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
-            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
-            end.Boss = boss.GetComponent<PlayerController>();
-            end.QuestPrefix = "BOSS0_";
+            StatusUI();
+            LevelEndUI(boss.GetComponent<PlayerController>(), "BOSS0_");
         }
     }
 }
