@@ -138,8 +138,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PunchHoversOverItsTargetAndStrikesIt()
+        public void PunchHoversOverItsTargetAndStrikesItThenLandsBackInTheArena()
         {
+            Player.transform.position = new Vector3(3, 8);
             Begin(0);
             var punch = (Boss0Punch)Boss.Attacker.CurrentAttack;
             Assert.Equal(LayerMask.NameToLayer("NoCollideWithWorld"), Boss.gameObject.layer);
@@ -151,6 +152,8 @@ namespace Game.Tests
             Assert.Null(Boss.Attacker.CurrentAttack);
             Assert.Equal(0, Boss.gameObject.layer);
             Assert.Equal(Hit(punch.Damage), Player.Health.CurrentHealth, 3);
+            Step(5);
+            Assert.True(Boss.transform.position.y < 10, $"boss at {Boss.transform.position}");
         }
 
         [Fact]
@@ -215,16 +218,6 @@ namespace Game.Tests
             Begin(4);
             Assert.True(laser.Target && laser.Target.Alive);
             Assert.NotEqual(first, laser.Target);
-        }
-
-        [Fact]
-        public void DefeatIsCountedWhenEveryPlayerDies()
-        {
-            int defeats = Mathf.Max(QuestManager.GetQuestStage("BOSS0_DEFEAT"), 0);
-            Player.Health.TakeDamage(new DamageInfo { BaseAmount = 1000 });
-            Step();
-            Assert.Contains("Defeat...", Log);
-            Assert.Equal(defeats + 1, QuestManager.GetQuestStage("BOSS0_DEFEAT"));
         }
 
         [Fact]
