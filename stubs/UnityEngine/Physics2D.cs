@@ -141,8 +141,10 @@ namespace UnityEngine
                     : new Vector2(0, ba.center.y >= bb.center.y ? oy : -oy);
                 if (da && db)
                 {
-                    Move(ra, push * 0.5f);
-                    Move(rb, push * -0.5f);
+                    // Shared by mass, as the solver does: the heavier body gives way less.
+                    float share = rb.mass / Math.Max(ra.mass + rb.mass, 1e-4f);
+                    Move(ra, push * share);
+                    Move(rb, push * (share - 1));
                 }
                 else if (da) Move(ra, push);
                 else Move(rb, -push);
