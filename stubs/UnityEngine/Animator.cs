@@ -1,4 +1,6 @@
-// Stand-in for Unity's Animator: keeps its parameters, speed and the current state's time; nothing is animated.
+// Stand-in for Unity's Animator: keeps its parameters, speed and the current state's time; nothing is animated
+// but the clip's keys that switch objects under it on and off.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,6 +15,20 @@ namespace UnityEngine
         private double _stateTime;
 
         public float speed { get; set; } = 1f;
+
+        /// <summary>Stand-in for the current clip's length in seconds: normalized time grows by speed / clipLength a second.</summary>
+        public float clipLength = 1f;
+
+        /// <summary>Stand-in for a clip's active-state curves: at each normalized time the object at path under this one is switched.</summary>
+        public List<ActiveKey> activeKeys;
+
+        [Serializable]
+        public class ActiveKey
+        {
+            public float time;
+            public string path;
+            public bool active;
+        }
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -40,9 +56,25 @@ namespace UnityEngine
         /// <summary>The current state (every layer shares it).</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo((float)_stateTime, _state);
 
-        private void OnEnable() => _stateTime = 0;
+        private void OnEnable()
+        {
+            _stateTime = 0;
+            ApplyKeys(-1, 0);
+        }
 
-        private void Update() => _stateTime += Time.deltaTime * speed;
+        private void Update()
+        {
+            var from = _stateTime;
+            _stateTime += Time.deltaTime * speed / clipLength;
+            ApplyKeys(from, _stateTime);
+        }
+
+        private void ApplyKeys(double from, double to)
+        {
+            foreach (var key in activeKeys)
+                if (key.time > from && key.time <= to)
+                    transform.Find(key.path)?.gameObject.SetActive(key.active);
+        }
     }
 
     public struct AnimatorStateInfo
