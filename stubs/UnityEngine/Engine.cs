@@ -300,6 +300,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+                // Every component is disabled before any is destroyed, so OnDisable still sees its siblings.
+                foreach (var c in go.components.ToArray()) DisableComponent(c);
                 foreach (var c in go.components.ToArray()) DestroyComponent(c);
                 go._destroyed = true;
                 go.transform.parent?.children.Remove(go.transform);
