@@ -5,21 +5,8 @@ using AI.Boss2;
 using UnityEngine;
 
 
-public class Boss2_OnionAttackAssignment : AttackAssignment
+public class Boss2_OnionAttackAssignment : Boss1AttackAssignment
 {
-    public AudioSource Music;
-    public ParticleSystem FlameRingParticleSystem;
-    public Transform TrailblazerOrigin;
-    public Transform CutterOrigin;
-    public Transform FirestormOrigin;
-    public Transform SwoopNWOrigin;
-    public Transform SwoopNEOrigin;
-    public Transform SwoopSWOrigin;
-    public Transform SwoopSEOrigin;
-    public GameObject Phase1Collider, Phase3Collider;
-
-    public float FirestormMinX, FirestormMaxX;
-
     /// <summary>
     /// Exactly one collider is active: Phase3Collider in phase 2, Phase1Collider in every other
     /// phase. Nothing changes if there is no AnimatorPhaseAssignment.
@@ -45,7 +32,7 @@ public class Boss2_OnionAttackAssignment : AttackAssignment
     protected override void InternalAttackAssign()
     {
         // The registration order here is kept as written. The states are added before SetState
-        // selects Boss1Phase0.
+        // selects Boss1Phase1: an onion skips the fire Guardian's waiting phase and its conversation.
         Player.AddAttackPairOnlyLight<Boss1Kick>();
         Player.AddAttackPairOnlyLight<Boss1LungeKick>();
         Player.AddAttackPairOnlyLight<Boss1Ring>();
@@ -61,6 +48,6 @@ public class Boss2_OnionAttackAssignment : AttackAssignment
         inputController.Machine.AddState<Boss1Phase1>();
         inputController.Machine.AddState<Boss1Phase2>();
         inputController.Machine.AddState<Boss1Phase3>();
-        inputController.Machine.SetState<Boss1Phase0>();
+        inputController.Machine.SetState<Boss1Phase1>();
     }
 }
