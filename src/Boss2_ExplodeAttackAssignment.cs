@@ -14,5 +14,7 @@ public class Boss2_ExplodeAttackAssignment : AttackAssignment
         BossInputController inputController = GetComponent<BossInputController>();
         inputController.Machine.AddState<Boss2_ExplodePhase>();
         inputController.Machine.SetState<Boss2_ExplodePhase>();
+        // The AI stops once the carrot is dead, so its death ticks the state once to set off the blast.
+        Player.Health.Death.OnDeath += inputController.Machine.Update;
     }
 }
