@@ -4,10 +4,22 @@ namespace Play
 {
     public static partial class Levels
     {
+        public const string Boss2Prefab = "Prefabs/Bosses/Boss2";
+
+        /// <summary>
+        /// The nature Guardian stands above the middle of a 30 x 20 arena; its roots, minion spawns
+        /// and boulder bounds are in its prefab.
+        /// </summary>
         private static void Boss2Room()
         {
             Camera();
+            Walls(Vector2.zero, new Vector2(30, 20));
+            var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(Boss2Prefab));
+            boss.name = "Boss2";
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
+            end.Boss = boss.GetComponent<PlayerController>();
+            end.QuestPrefix = "BOSS2_";
         }
     }
 }
