@@ -17,6 +17,7 @@ namespace Play
             var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(Boss2Prefab));
             boss.name = "Boss2";
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            StatusUI();
             var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
             end.Boss = boss.GetComponent<PlayerController>();
             end.QuestPrefix = "BOSS2_";
