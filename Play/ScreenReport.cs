@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -27,6 +28,8 @@ namespace Play
                     sb.Append($" endurance {pc.EnduranceComponent.CurrentEndurance:0.##}/{pc.EnduranceComponent.BaseEndurance:0.##}");
                 if (pc.PlayerAssignment)
                     sb.Append($" element {pc.PlayerAssignment.SelectedMagicType} ammo {pc.PlayerAssignment.AmmoCount}/{pc.PlayerAssignment.MaxAmmo}");
+                if (pc.Attacker && pc.Attacker.PeekOverridenDamageType(DamageType.Count) != DamageType.Count)
+                    sb.Append($" enchanted {pc.Attacker.PeekOverridenDamageType(DamageType.Count)}");
                 if (pc.Attacker && pc.Attacker.CurrentAttack)
                     sb.Append($" attack {pc.Attacker.CurrentAttack.AttackName}");
                 if (pc.Input is BossInputController boss && boss.Machine.Current)
@@ -38,10 +41,21 @@ namespace Play
             var cam = Object.FindObjectOfType<Camera>();
             if (cam)
                 sb.AppendLine($"  camera at ({cam.transform.position.x:F2}, {cam.transform.position.y:F2}) size {cam.orthographicSize:F2}");
+            foreach (var music in Object.FindObjectsOfType<AudioSource>().Where(a => a.loop && a.isPlaying))
+                sb.AppendLine($"  music {music.clip.name}");
             foreach (var text in Object.FindObjectsOfType<TextMeshProUGUI>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
                 sb.AppendLine($"  text {PathOf(text.transform)}: {text.text}");
             foreach (var image in Object.FindObjectsOfType<Image>().Where(i => i.enabled))
                 sb.AppendLine($"  image {PathOf(image.transform)}: fill {image.fillAmount:F2} alpha {image.color.a:F2}");
+            var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected)
+                sb.AppendLine($"  selected {PathOf(selected.transform)}");
+            var pool = GameObject.Find("[SoundPool] Root");
+            if (pool)
+            {
+                var sources = pool.GetComponentsInChildren<AudioSource>(true);
+                sb.AppendLine($"  sound pool: {sources.Length} sources, playing: {string.Join(", ", sources.Where(s => s.isPlaying).Select(s => s.clip.name))}");
+            }
             foreach (var label in GUI.Labels)
                 sb.AppendLine($"  gui: {label}");
             return sb.ToString();

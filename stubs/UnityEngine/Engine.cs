@@ -300,7 +300,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-                // Every component is disabled before any is destroyed, so OnDisable still sees its siblings.
+                // As Unity: every component's OnDisable runs (siblings still alive) before any is destroyed.
                 foreach (var c in go.components.ToArray()) DisableComponent(c);
                 foreach (var c in go.components.ToArray()) DestroyComponent(c);
                 go._destroyed = true;
