@@ -8,7 +8,8 @@ namespace Play
 
         /// <summary>
         /// The nature Guardian stands above the middle of a 30 x 20 arena; its roots, minion spawns
-        /// and boulder bounds are in its prefab.
+        /// and boulder bounds are in its prefab. The players below it with their status cards, and
+        /// the level end with its banners.
         /// </summary>
         private static void Boss2Room()
         {
@@ -18,9 +19,7 @@ namespace Play
             boss.name = "Boss2";
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
             StatusUI();
-            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
-            end.Boss = boss.GetComponent<PlayerController>();
-            end.QuestPrefix = "BOSS2_";
+            LevelEndUI(boss.GetComponent<PlayerController>(), "BOSS2_");
         }
     }
 }
