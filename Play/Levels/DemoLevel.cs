@@ -7,13 +7,18 @@ namespace Play
         public const string DemoBossPrefab = "Prefabs/Bosses/DemoBoss";
 
         /// <summary>
-        /// The first Guardian's arena: the boss, the totem that feeds its shield, the players, the
-        /// level end.
+        /// The first Guardian's arena: the boss, the totem that feeds its shield, the players and
+        /// their cards, the level end.
         /// </summary>
         private static void DemoLevel()
         {
             Camera();
             Walls(Vector2.zero, new Vector2(32, 20));
+            // The punch hovers 4.5 units above its target, through walls: a deep north wall pushes
+            // the boss back into the arena when it ends up there.
+            var north = GameObject.Find("North").GetComponent<BoxCollider2D>();
+            north.size = new Vector2(60, 10);
+            north.transform.position += new Vector3(0, 4.5f);
             var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(DemoBossPrefab), new Vector3(0, 5), Quaternion.identity);
             boss.name = "DemoBoss";
 
@@ -21,16 +26,16 @@ namespace Play
             // death lands that hit.
             var totem = Object("Totem", new Vector3(-13, 7));
             totem.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
-            totem.AddComponent<HealthComponent>().BaseHealth = 20;
+            var health = totem.AddComponent<HealthComponent>();
+            health.BaseHealth = health.CurrentHealth = 20;
             var shield = boss.GetComponent<ImmortalUntilDamagedByType>();
             var death = totem.AddComponent<DeathComponent>();
             death.DestroyOnDeath = true;
             death.OnDeath += () => shield.BlocksHit(new DamageInfo { Type = shield.Type });
 
             Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
-            var end = new GameObject("LevelEnd").AddComponent<LevelEnd>();
-            end.Boss = boss.GetComponent<PlayerController>();
-            end.QuestPrefix = "BOSS0_";
+            StatusUI();
+            LevelEndUI(boss.GetComponent<PlayerController>(), "BOSS0_");
         }
     }
 }
