@@ -148,14 +148,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BelowTwoThirdsHealthRootsSpawnMinionsUpToTheCap()
+        public void OnlyBelowTwoThirdsHealthRootsSpawnMinionsUpToTheCap()
         {
             Start(NoBoulderRain, NoGust, "Boss2.Attacks.RootSlam.MinionSpawnChance = 100", "Boss2.Properties.MaxMinions = 3");
             StepUntil(() => CurrentAttack == "Boss2RootSlam", 1);
             StepUntil(() => CurrentAttack == null, 8);
             Assert.Empty(Minions);
 
+            // Hurt below 2/3, then healed back above it: the roots stop spawning again.
             Hurt(Boss, 110);
+            Step();
+            Hurt(Boss, -20);
+            StepUntil(() => CurrentAttack == "Boss2RootSlam", 3);
+            StepUntil(() => CurrentAttack == null, 8);
+            Assert.Empty(Minions);
+
+            Hurt(Boss, 20);
             StepUntil(() => CurrentAttack == "Boss2RootSlam", 3);
             StepUntil(() => CurrentAttack == null, 8);
             // The boss counts as an NPC: spawning stops once it and 3 minions stand.

@@ -69,6 +69,7 @@ namespace AI.Boss2
                 {
                     root.SetupMinions(true, Assignment.MinionPrefabs);
                 }
+                phased = true;
             }
 
             if (phased && !ShouldSpawnMinions)
@@ -77,6 +78,7 @@ namespace AI.Boss2
                 {
                     root.SetupMinions(false, Assignment.MinionPrefabs);
                 }
+                phased = false;
             }
         }
     }
