@@ -90,8 +90,6 @@ namespace UnityEngine
             return Names.Count - 1;
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Count ? Names[layer] : "";
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

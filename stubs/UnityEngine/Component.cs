@@ -70,8 +70,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
 
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
-
         public static void print(object message) => Debug.Log(message);
     }
 

@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => _thisFrame.Contains(key) && !_lastFrame.Contains(key);
 
-        public static bool GetKeyUp(KeyCode key) => !_thisFrame.Contains(key) && _lastFrame.Contains(key);
-
         internal static void BeginFrame()
         {
             _lastFrame = _thisFrame;

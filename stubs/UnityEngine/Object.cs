@@ -45,16 +45,6 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent) =>
             Clone(original, parent, position, rotation);
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            if (original is GameObject go) return (T)(Object)Instantiate(go);
-            if (original is Component c) return (T)(Object)Instantiate(c.gameObject).GetComponent(c.GetType());
-            var copy = (T)Activator.CreateInstance(original.GetType());
-            Serializer.CopyFields(original, copy, null);
-            copy.name = original.name + "(Clone)";
-            return copy;
-        }
-
         private static GameObject Clone(GameObject original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");

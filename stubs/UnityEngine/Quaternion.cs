@@ -20,12 +20,6 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
 
-        /// <summary>Rotation by z, then x, then y degrees, as Unity applies Euler angles.</summary>
-        public static Quaternion Euler(Vector3 e) =>
-            AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, Vector3.right) * AngleAxis(e.z, Vector3.forward);
-
-        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
-
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             from = from.normalized;
@@ -58,18 +52,6 @@ namespace UnityEngine
         }
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-
-        /// <summary>Angles in degrees; only the z angle is exact for rotations outside the 2-D plane.</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                var r = this * Vector3.right;
-                float zAngle = (float)(Math.Atan2(r.y, r.x) * Mathf.Rad2Deg);
-                if (zAngle < 0) zAngle += 360;
-                return new Vector3(0, 0, zAngle);
-            }
-        }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,

@@ -7,8 +7,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) => _rng = new System.Random(seed);
 
-        public static float value => (float)_rng.NextDouble();
-
         public static float Range(float min, float max) => min + (float)_rng.NextDouble() * (max - min);
 
         public static int Range(int min, int max) => max <= min ? min : _rng.Next(min, max);

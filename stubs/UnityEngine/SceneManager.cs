@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; }
         internal Scene(string name) { this.name = name; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager

@@ -11,12 +11,9 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeSinceLevelLoad { get; private set; }
-        public static float unscaledDeltaTime => FrameLength;
 
         public static float time => _inFixed ? _fixedTime : _time;
-        public static float fixedTime => _fixedTime;
         public static float deltaTime => _inFixed ? fixedDeltaTime : _deltaTime;
 
         internal static void BeginFrame()

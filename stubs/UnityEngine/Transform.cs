@@ -96,12 +96,6 @@ namespace UnityEngine
             set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -128,7 +122,5 @@ namespace UnityEngine
             get => rotation * Vector3.forward;
             set => rotation = Quaternion.LookRotation(value);
         }
-
-        public void Translate(Vector3 delta) => position += delta;
     }
 }
