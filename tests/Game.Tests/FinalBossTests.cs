@@ -244,7 +244,7 @@ namespace Game.Tests
 
             Begin(Boss3AttackAssignment.AttackIndex.MinionSpawn);
             StepWhile(() => Floaty.Attacker.CurrentAttack, 300);
-            var minions = UnityEngine.Object.FindObjectsOfType<PlayerController>().Where(p => p.name.StartsWith("Boss3Minion")).ToList();
+            var minions = UnityEngine.Object.FindObjectsOfType<PlayerController>().Where(p => p != Floaty && !p.IsPlayer).ToList();
             Assert.Equal(4, minions.Count);
             Assert.All(minions, m => Assert.Equal(Team.Enemy, m.Team));
         }
