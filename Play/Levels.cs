@@ -62,6 +62,11 @@ namespace Play
         }
 
         /// <summary>
+        /// Where the levels spawn their players: a row below the middle.
+        /// </summary>
+        public static readonly Vector3[] SpawnRow = { new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4) };
+
+        /// <summary>
         /// Spawns the players at the points (the debug player with no joins).
         /// </summary>
         public static SpawnPlayers Players(params Vector3[] points)

@@ -26,7 +26,6 @@ public class PlayerController : MonoBehaviour
     private readonly List<BaseAttack> _heavyAttacks = new List<BaseAttack>();
 
     public List<BaseAttack> LightAttacks => _lightAttacks;
-    public List<BaseAttack> HeavyAttacks => _heavyAttacks;
     public int CurrentAttackMode { get; private set; }
 
     public Vector2 AimVector { get; private set; } = Vector2.right;

@@ -14,7 +14,7 @@ namespace Play
         {
             Camera();
             Walls(Vector2.zero, new Vector2(40, 24));
-            Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            Players(SpawnRow);
             StatusUI();
             var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(Boss1Prefab));
             boss.name = "Boss1";

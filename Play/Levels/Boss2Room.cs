@@ -17,7 +17,7 @@ namespace Play
             Walls(Vector2.zero, new Vector2(30, 20));
             var boss = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(Boss2Prefab));
             boss.name = "Boss2";
-            Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            Players(SpawnRow);
             StatusUI();
             LevelEndUI(boss.GetComponent<PlayerController>(), "BOSS2_");
         }

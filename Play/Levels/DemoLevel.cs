@@ -33,7 +33,7 @@ namespace Play
             death.DestroyOnDeath = true;
             death.OnDeath += () => shield.BlocksHit(new DamageInfo { Type = shield.Type });
 
-            Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            Players(SpawnRow);
             StatusUI();
             LevelEndUI(boss.GetComponent<PlayerController>(), "BOSS0_");
         }

@@ -15,7 +15,7 @@ namespace Play
         {
             Camera();
             Walls(Vector2.zero, new Vector2(30, 16));
-            var spawn = Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            var spawn = Players(SpawnRow);
             var floaty = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(FloatyPrefab), new Vector3(0, 2), Quaternion.identity)
                 .GetComponent<PlayerController>();
             floaty.name = "Floaty";

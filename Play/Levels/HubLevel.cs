@@ -14,7 +14,7 @@ namespace Play
             Camera();
             // The room reaches up to where the tutorial parks its Shadow Guardian, (0, 20).
             Walls(new Vector2(0, 7), new Vector2(30, 30));
-            Players(new Vector3(0, -4), new Vector3(2, -4), new Vector3(-2, -4), new Vector3(4, -4));
+            Players(SpawnRow);
             StatusUI();
 
             var floaty = Object("Floaty", new Vector3(0, 1));

@@ -54,7 +54,7 @@ namespace UnityEngine
             foreach (var type in SafeTypes(asm))
             foreach (var m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() != null && !m.ContainsGenericParameters)
-                    Guard(() => m.Invoke(null, null), m.Name);
+                    Guard(() => m.Invoke(null, null));
         }
 
         internal static Type[] SafeTypes(Assembly asm)
@@ -108,7 +108,7 @@ namespace UnityEngine
                 Time.BeginFixed();
                 RunStarts();
                 Broadcast("FixedUpdate");
-                Guard(Physics2D.Step, "physics");
+                Guard(Physics2D.Step);
                 Time.EndFixed();
             }
             RunStarts();
@@ -165,12 +165,13 @@ namespace UnityEngine
         {
             var fn = Find(target.GetType(), message);
             if (fn == null) return null;
-            object result = null;
-            Guard(() => result = fn(target, arg), $"{message} on {target}");
-            return result;
+            try { return fn(target, arg); }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return null;
+            }
         }
-
-        internal static bool HasMessage(Type type, string message) => Find(type, message) != null;
 
         private static Func<object, object, object> Find(Type type, string message)
         {
@@ -199,7 +200,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs an action, logging an exception as Unity does instead of stopping the loop.</summary>
-        internal static void Guard(Action act, string where)
+        internal static void Guard(Action act)
         {
             try { act(); }
             catch (Exception e)
