@@ -175,20 +175,23 @@ public class PlayerController : MonoBehaviour
     {
         Vector2 move = Vector2.zero;
         var input = Input;
-        if (input && Alive)
-        {
+        bool controlled = input && Alive;
+        if (controlled)
             move = Vector2.ClampMagnitude(input.GetVector(Keybinds.Move.Bind), 1);
+        // Set before the buttons, so an attack they start reads this frame's movement.
+        if (Move)
+        {
+            float speed = MoveSpeed * (PlayerAssignment ? PlayerAssignment.SpeedMultiplier : 1);
+            Move.DesiredMove = Move.PreventWalk ? Vector2.zero : move * speed;
+        }
+        if (controlled)
+        {
             var aim = input.GetVector(Keybinds.Aim.Bind);
             if (aim.sqrMagnitude > 0.1f)
                 AimVector = aim.normalized;
             else if (move.sqrMagnitude > 0.1f)
                 AimVector = move.normalized;
             HandleButtons(input, move);
-        }
-        if (Move)
-        {
-            float speed = MoveSpeed * (PlayerAssignment ? PlayerAssignment.SpeedMultiplier : 1);
-            Move.DesiredMove = Move.PreventWalk ? Vector2.zero : move * speed;
         }
         if (Attacker)
             Attacker.UpdateWeapons();
@@ -204,11 +207,12 @@ public class PlayerController : MonoBehaviour
     {
         bool down = input.GetButtonPressed(bind);
         bool was = _held.Contains(bind);
-        if (down)
+        // A button still held from while the input was frozen is no new press once it thaws.
+        if (down || input.ReadButton(bind))
             _held.Add(bind);
         else
             _held.Remove(bind);
-        released = was && !down;
+        released = was && !_held.Contains(bind);
         return down && !was;
     }
 

@@ -144,6 +144,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHeldConfirmOnlyPicksTheTutorial()
+        {
+            TalkToFloaty();
+            Converse(() => Said("2) No, could you show me?"), 0);
+            Step(2);
+            Hold(1, KeyCode.S);
+            Hold(5, KeyCode.Return);
+            Step(60);
+            Assert.True(Said("chose: No, could you show me?"));
+            Assert.False(Said("Exception"));
+        }
+
+        [Fact]
         public void SecondDialogueIsRefusedAndAnUnknownIdThrows()
         {
             Load(GameLevels.HubLevel);

@@ -169,6 +169,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStabLungesAlongTheDirectionPressedWithIt()
+        {
+            var pc = Arena();
+            Hold(10, KeyCode.W, KeyCode.K);
+            Step(20);
+            Assert.Equal(0, pc.transform.position.x, 3);
+            Assert.True(pc.transform.position.y > 1);
+
+            Play.Program.Run("pad 0 connect");
+            Play.Program.Run("pad 0 stick left 0 -1");
+            Play.Program.Run("pad 0 hold RightTrigger 10");
+            Play.Program.Run("pad 0 stick left 0 0");
+            XInputDotNetPure.GamePad.Connect(XInputDotNetPure.PlayerIndex.One, false);
+            Step(20);
+            Assert.Equal(0, pc.transform.position.x, 3);
+            Assert.True(pc.transform.position.y < -3);
+        }
+
+        [Fact]
         public void EachPlayerGetsAStatusCardThatFollowsThem()
         {
             var pc = Arena(2);
