@@ -1,8 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using Conditions;
 using InputSystem;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Play
 {
@@ -113,9 +118,10 @@ namespace Play
         }
 
         /// <summary>
-        /// Ends a boss level: LevelEnd on the boss (quest keys {questPrefix}VICTORY / DEFEAT) and
-        /// LevelEndUI's victory and defeat banners. Call it from the boss level's builder once the
-        /// boss exists, e.g. LevelEndUI(boss, "BOSS1_").
+        /// Ends a boss level: LevelEnd on the boss (quest keys {questPrefix}VICTORY / DEFEAT),
+        /// LevelEndUI's victory and defeat banners, then back to the hub. Call it from the boss
+        /// level's builder once the boss exists, e.g. LevelEndUI(boss, "BOSS1_"); with no boss only
+        /// a defeat ends the level.
         /// </summary>
         public static LevelEnd LevelEndUI(PlayerController boss, string questPrefix)
         {
@@ -129,12 +135,54 @@ namespace Play
             ui.VictoryGraphics.Add(Object("Victory", Vector3.zero, canvas.transform).AddComponent<UnityEngine.UI.Image>());
             ui.DefeatGraphics.Add(Object("Defeat", Vector3.zero, canvas.transform).AddComponent<UnityEngine.UI.Image>());
             canvas.SetActive(true);
+            end.OnLevelEnd += () => end.StartCoroutine(BackToHub());
             return end;
         }
 
+        /// <summary>
+        /// Loads the hub once LevelEndUI's banner has faded in (1 s), shown (3 s) and faded out (1 s).
+        /// </summary>
+        private static IEnumerator BackToHub()
+        {
+            yield return new WaitForSeconds(5);
+            LoadSystem.Load(GameLevels.HubLevel);
+        }
+
+        /// <summary>
+        /// A door that a player uses with Confirm: it loads the level once the quest stage
+        /// openedBy (if any) is 1, and says it is locked before that.
+        /// </summary>
+        public static UsableComponent Door(GameObject door, GameLevels level, string openedBy)
+        {
+            var open = new Condition { Type = ConditionType.QuestStage, Key = openedBy, Op = ConditionOp.Equal, Value = 1 };
+            var usable = door.AddComponent<UsableComponent>();
+            usable.OnUse += user =>
+            {
+                if (openedBy == null || ConditionEvaluation.Evaluate(open))
+                    LoadSystem.Load(level);
+                else
+                    Debug.Log($"{door.name} is locked");
+            };
+            return usable;
+        }
+
+        /// <summary>
+        /// The main menu: loading it starts a new game (no quest progress); its one button, clicked
+        /// with Return or a pad's A, loads the hub.
+        /// </summary>
         private static void MainMenu()
         {
+            QuestManager.Reset();
             Camera();
+            var events = new GameObject("EventSystem");
+            events.AddComponent<EventSystem>();
+            events.AddComponent<StandaloneInputModule>();
+            var canvas = new GameObject("Menu");
+            canvas.AddComponent<Canvas>();
+            var start = Object("Start", Vector3.zero, canvas.transform).AddComponent<Button>();
+            start.gameObject.AddComponent<ButtonClickSound>();
+            Object("Text", Vector3.zero, start.transform).AddComponent<TextMeshProUGUI>().text = "Start";
+            start.onClick.AddListener(() => LoadSystem.Load(GameLevels.HubLevel));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Play
     {
         public static int Main(string[] args)
         {
-            var level = GameLevels.HubLevel.ToString();
+            var level = GameLevels.MainMenu.ToString();
             int players = 0;
             for (int i = 0; i < args.Length; i++)
             {

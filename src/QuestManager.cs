@@ -19,6 +19,14 @@ public static class QuestManager
     }
 
     /// <summary>
+    /// Forgets every stage: a new game.
+    /// </summary>
+    public static void Reset()
+    {
+        Stages.Clear();
+    }
+
+    /// <summary>
     /// Adds to the stage, counting an unset key as 0.
     /// </summary>
     public static void IncrementQuestStage(string key, int amount)

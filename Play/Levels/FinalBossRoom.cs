@@ -9,7 +9,8 @@ namespace Play
 
         /// <summary>
         /// The final room: Floaty idle in the middle, the portal above him; GAMEEND starts once the
-        /// players are in, FLOATY_DEATH when the fight beats him.
+        /// players are in, FLOATY_DEATH when the fight beats him, after which the open portal leads
+        /// to the credits. Everyone's death is a defeat (FLOATY_DEFEAT), back to the hub.
         /// </summary>
         private static void FinalBossRoom()
         {
@@ -39,6 +40,8 @@ namespace Play
             PlayerController Starter() => PlayerManager.GetAllPlayers().First();
             spawn.PostSpawnPlayers += () => DialogueManager.StartDialogue("GAMEEND", Starter());
             floaty.Health.Death.OnDeath += () => DialogueManager.StartDialogue("FLOATY_DEATH", Starter());
+            Door(portal, GameLevels.EndgameScreen, "FLOATY_VICTORY");
+            LevelEndUI(null, "FLOATY_");
         }
 
         /// <summary>

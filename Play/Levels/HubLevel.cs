@@ -6,8 +6,8 @@ namespace Play
     public static partial class Levels
     {
         /// <summary>
-        /// The hub: Floaty, whom a player talks to with Confirm (conversation GAMESTART), and the
-        /// tutorial's pieces.
+        /// The hub: Floaty, whom a player talks to with Confirm (conversation GAMESTART), the
+        /// tutorial's pieces, and the doors to the Guardians, each opened by beating the one before.
         /// </summary>
         private static void HubLevel()
         {
@@ -36,6 +36,11 @@ namespace Play
             boss.GetComponent<DemoBossAttackAssignment>().isTutorial = true;
             boss.GetComponent<ImmortalUntilDamagedByType>().enabled = false;
             tutorial.TutorialBoss = boss;
+
+            Door(Object("Door to DemoLevel", new Vector3(-13, 21)), GameLevels.DemoLevel, null);
+            Door(Object("Door to Boss1Room", new Vector3(13, 21)), GameLevels.Boss1Room, "BOSS0_VICTORY");
+            Door(Object("Door to Boss2Room", new Vector3(-14, 5)), GameLevels.Boss2Room, "BOSS1_VICTORY");
+            Door(Object("Door to FinalBossRoom", new Vector3(14, 5)), GameLevels.FinalBossRoom, "BOSS2_VICTORY");
         }
     }
 }

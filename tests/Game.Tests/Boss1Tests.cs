@@ -242,7 +242,7 @@ namespace Game.Tests
             _boss.Health.TakeDamage(new DamageInfo { BaseAmount = 300, Type = DamageType.Water });
             Step(2);
             var at = _boss.transform.position;
-            Run(5);
+            Run(4);
 
             Assert.False(_boss.Alive);
             Assert.Contains("Boss1 died", Log);

@@ -257,7 +257,7 @@ namespace Game.Tests
             Assert.Null(CurrentAttack);
             Assert.True(Assignment.Roots.All(r => !r.gameObject.activeSelf));
             Assert.Equal(1, QuestManager.GetQuestStage("BOSS2_VICTORY"));
-            Step(600);
+            Step(4 * 60);
             Assert.Null(CurrentAttack);
             Assert.Empty(_hits);
         }

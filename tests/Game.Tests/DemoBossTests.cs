@@ -231,7 +231,7 @@ namespace Game.Tests
             Assert.Contains("Victory!", Log);
             Assert.Equal(1, QuestManager.GetQuestStage("BOSS0_VICTORY"));
             var at = Boss.transform.position;
-            Seconds(10);
+            Seconds(4);
             Assert.Null(Boss.Attacker.CurrentAttack);
             Assert.Equal(at, Boss.transform.position);
         }

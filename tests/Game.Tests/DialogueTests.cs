@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Dialogue;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,8 +20,7 @@ namespace Game.Tests
         /// </summary>
         public void Dispose()
         {
-            ((Dictionary<string, int>)typeof(QuestManager).GetField("Stages", BindingFlags.NonPublic | BindingFlags.Static)
-                .GetValue(null)).Clear();
+            QuestManager.Reset();
         }
 
         protected static PlayerController Player => PlayerManager.GetAllPlayers().First();
@@ -122,6 +120,7 @@ namespace Game.Tests
             Assert.Equal(1, QuestManager.GetQuestStage("FLOATY_GIVEN_BOSS0_VICTORY_SPEECH"));
 
             Log.Clear();
+            Step();
             Hold(1, KeyCode.E);
             Converse(0);
             Assert.False(Said("You have beaten the first Guardian!"));

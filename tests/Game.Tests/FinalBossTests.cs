@@ -266,7 +266,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FloatyDeathSaysFarewellLeavesTheCorpseAndOpensThePortal()
+        public void FloatyDeathSaysFarewellLeavesTheCorpseAndOpensThePortalToTheCredits()
         {
             Fight();
             var sprite = Floaty.Anim.Anim;
@@ -284,6 +284,12 @@ namespace Game.Tests
             Assert.True(refs.Portal.isPlaying);
             Assert.Contains(portalTrack, CameraTrackTarget.Targets);
             Assert.Contains(Player.GetComponent<CameraTrackTarget>(), CameraTrackTarget.Targets);
+
+            Player.transform.position = refs.Portal.transform.position - new Vector3(0, 2);
+            Step();
+            Hold(1, KeyCode.E);
+            Step();
+            Assert.Equal(nameof(GameLevels.EndgameScreen), SceneManager.GetActiveScene().name);
         }
     }
 }

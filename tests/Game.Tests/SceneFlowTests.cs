@@ -21,9 +21,19 @@ namespace Game.Tests
         {
             for (int i = 0; i < 4; i++)
                 GamePad.Connect((PlayerIndex)i, false);
-            foreach (var key in new[] { "BOSS0_VICTORY", "BOSS1_VICTORY", "BOSS2_DEFEAT", "TEST_GATE", "MQ_FIREBOSS_CONVO" })
-                QuestManager.SetQuestStage(key, -1);
+            QuestManager.Reset();
         }
+
+        /// <summary>
+        /// A scene with only a camera, to build in.
+        /// </summary>
+        private static void Empty()
+        {
+            SceneManager.RegisterScene("Empty", () => Play.Levels.Camera());
+            SceneManager.LoadScene("Empty");
+        }
+
+        private static string Scene => SceneManager.GetActiveScene().name;
 
         private static PlayerController Player => PlayerManager.GetAllPlayers().First();
 
@@ -95,8 +105,8 @@ namespace Game.Tests
             Assert.Null(Banner("Defeat"));
             Step(60);
             Assert.Equal(1f, Banner("Victory").color.a);
-            Step(4 * 60);
-            Assert.Equal(0f, Banner("Victory").color.a);
+            Step(3 * 60);
+            Assert.InRange(Banner("Victory").color.a, 0.3f, 0.7f);
             Assert.Equal(1, QuestManager.GetQuestStage("BOSS1_VICTORY"));
             Assert.Contains("Victory!", Log);
         }
@@ -114,7 +124,7 @@ namespace Game.Tests
                 Assert.True(Banner("Defeat").color.a > 0);
                 Assert.Null(Banner("Victory"));
                 Assert.Equal(attempt, QuestManager.GetQuestStage("BOSS2_DEFEAT"));
-                Load(GameLevels.MainMenu);
+                Empty();
             }
         }
 
@@ -143,9 +153,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMenuStartsANewGameInTheHubWhoseDoorsOpenLevelByLevel()
+        {
+            QuestManager.SetQuestStage("BOSS0_VICTORY", 1);
+            Load(GameLevels.MainMenu);
+            Step(2);
+            Assert.Equal(-1, QuestManager.GetQuestStage("BOSS0_VICTORY"));
+            Hold(1, KeyCode.Return);
+            Assert.Equal("HubLevel", Scene);
+            Step(5);
+            void UseDoor(string level)
+            {
+                Player.transform.position = GameObject.Find("Door to " + level).transform.position - new Vector3(0, 2);
+                Step();
+                Hold(1, KeyCode.E);
+                Step();
+            }
+            UseDoor("Boss1Room");
+            Assert.Contains("Door to Boss1Room is locked", Log);
+            Assert.Equal("HubLevel", Scene);
+
+            UseDoor("DemoLevel");
+            Assert.Equal("DemoLevel", Scene);
+            GameObject.Find("Totem").GetComponent<HealthComponent>().TakeDamage(new DamageInfo { BaseAmount = 20 });
+            Step();
+            Kill(Object.FindObjectsOfType<PlayerController>().Single(p => p.Team == Team.Enemy));
+            Step(5 * 60 - 10);
+            Assert.Equal("DemoLevel", Scene);
+            Step(20);
+            Assert.Equal("HubLevel", Scene);
+            UseDoor("Boss1Room");
+            Assert.Equal("Boss1Room", Scene);
+        }
+
+        [Fact]
         public void DialogueFadeChangesTheOverlayOverTime()
         {
-            Load(GameLevels.MainMenu);
+            Empty();
             Play.Levels.Players(Vector3.zero);
             Step();
             DialogueManager.StartDialogue("FIREBOSS", Player);
@@ -160,7 +204,7 @@ namespace Game.Tests
         [Fact]
         public void CameraFramesTargetsInsideBoundsAndShakes()
         {
-            Load(GameLevels.MainMenu);
+            Empty();
             var cam = Object.FindObjectOfType<AutoCamera>();
             Play.Levels.Walls(Vector2.zero, new Vector2(20, 10));
             var prefab = Resources.Load<GameObject>(Play.Levels.PlayerPrefab);
@@ -187,7 +231,7 @@ namespace Game.Tests
         [Fact]
         public void ButtonSoundsPlayThroughPooledSourcesAndMissingClipsAreReported()
         {
-            Load(GameLevels.MainMenu);
+            Empty();
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var button = new GameObject("Button").AddComponent<Button>();
             button.gameObject.AddComponent<ButtonClickSound>();
@@ -210,7 +254,7 @@ namespace Game.Tests
         [Fact]
         public void PadMovesAndClicksTheDialogueResponses()
         {
-            Load(GameLevels.MainMenu);
+            Empty();
             Play.Levels.Players(Vector3.zero);
             Pad("connect");
             Step();
@@ -228,7 +272,7 @@ namespace Game.Tests
         [Fact]
         public void PadKeepsAButtonSelectedAndBClicksTheCancelButton()
         {
-            Load(GameLevels.MainMenu);
+            Empty();
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var ok = Play.Levels.Object("Ok", new Vector3(0, 1)).AddComponent<Button>();
             var cancel = Play.Levels.Object("Cancel", new Vector3(0, 2)).AddComponent<Button>();

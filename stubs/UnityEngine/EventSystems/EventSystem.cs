@@ -1,4 +1,4 @@
-// Stand-in for Unity's EventSystem and ExecuteEvents: the current selection and events sent by hand.
+// Stand-in for Unity's EventSystem and ExecuteEvents: the current selection, Return to submit it, and events sent by hand.
 using System;
 using System.Collections.Generic;
 
@@ -15,6 +15,13 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject => _selected ? _selected : null;
 
         public void SetSelectedGameObject(GameObject selected) => _selected = selected;
+
+        /// <summary>Return clicks the selection: the standalone input module's submit key.</summary>
+        private void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.Return) && currentSelectedGameObject)
+                ExecuteEvents.Execute(currentSelectedGameObject, new PointerEventData(this), ExecuteEvents.pointerClickHandler);
+        }
 
         private void OnEnable() => _current = this;
 
