@@ -23,7 +23,7 @@ namespace Play
             boss.name = "DemoBoss";
 
             // The shield breaks only with Unholy damage, which no player deals: the totem's
-            // death lands that hit.
+            // death lands that hit, a light one, on the Guardian's health.
             var totem = Object("Totem", new Vector3(-13, 7));
             totem.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
             var health = totem.AddComponent<HealthComponent>();
@@ -31,7 +31,7 @@ namespace Play
             var shield = boss.GetComponent<ImmortalUntilDamagedByType>();
             var death = totem.AddComponent<DeathComponent>();
             death.DestroyOnDeath = true;
-            death.OnDeath += () => shield.BlocksHit(new DamageInfo { Type = shield.Type });
+            death.OnDeath += () => boss.GetComponent<HealthComponent>().TakeDamage(new DamageInfo { BaseAmount = 1, Type = shield.Type });
 
             Players(SpawnRow);
             StatusUI();

@@ -85,8 +85,9 @@ namespace Game.Tests
             Assert.IsType<DemoBossPhase1>(State);
             Assert.Equal(-1, QuestManager.GetQuestStage("BOSS0_DIDTIMEOUT"));
             Assert.NotEqual(Vector3.zero, ScreenShake.Offset);
+            Assert.Equal(299, Boss.Health.CurrentHealth);
             Boss.Health.TakeDamage(new DamageInfo { BaseAmount = 10, Type = DamageType.Fire });
-            Assert.Equal(290, Boss.Health.CurrentHealth);
+            Assert.Equal(289, Boss.Health.CurrentHealth);
         }
 
         [Fact]
