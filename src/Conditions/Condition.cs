@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Scripting;
 
 namespace Conditions
 {
     /// <summary>
-    /// A test on game state; for QuestStage, the stage of Key compared with Value by Op.
+    /// A test on game state: a number compared with Value by Op; for QuestStage, the stage of Key;
+    /// for Lua, what the Lua expression Key returns.
     /// </summary>
     [Serializable]
     public class Condition
@@ -32,17 +34,22 @@ namespace Conditions
 
         public static bool Evaluate(Condition c)
         {
-            if (c.Type != ConditionType.QuestStage)
+            double value;
+            if (c.Type == ConditionType.QuestStage)
+                value = QuestManager.GetQuestStage(c.Key);
+            else if (c.Type == ConditionType.Lua)
+                value = ScriptLoader.Instance.LuaEnvironment.DoString("return " + c.Key).CastToNumber()
+                    ?? throw new ArgumentException($"Lua condition {c.Key} returned no number");
+            else
                 throw new NotSupportedException($"{c.Type} conditions are not supported");
-            int stage = QuestManager.GetQuestStage(c.Key);
             switch (c.Op)
             {
-                case ConditionOp.Equal: return stage == c.Value;
-                case ConditionOp.NotEqual: return stage != c.Value;
-                case ConditionOp.Greater: return stage > c.Value;
-                case ConditionOp.Less: return stage < c.Value;
-                case ConditionOp.GreaterEqual: return stage >= c.Value;
-                case ConditionOp.LessEqual: return stage <= c.Value;
+                case ConditionOp.Equal: return value == c.Value;
+                case ConditionOp.NotEqual: return value != c.Value;
+                case ConditionOp.Greater: return value > c.Value;
+                case ConditionOp.Less: return value < c.Value;
+                case ConditionOp.GreaterEqual: return value >= c.Value;
+                case ConditionOp.LessEqual: return value <= c.Value;
             }
             throw new ArgumentException($"Bad condition op {c.Op}");
         }

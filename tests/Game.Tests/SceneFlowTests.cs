@@ -143,6 +143,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LuaConditionsCompareWhatTheirExpressionReturns()
+        {
+            var c = new Condition { Type = ConditionType.Lua, Key = "1 + 2", Op = ConditionOp.Equal, Value = 3 };
+            Assert.True(ConditionEvaluation.Evaluate(c));
+            c.Value = 4;
+            Assert.False(ConditionEvaluation.Evaluate(c));
+        }
+
+        [Fact]
         public void DialogueFadeChangesTheOverlayOverTime()
         {
             Load(GameLevels.MainMenu);
