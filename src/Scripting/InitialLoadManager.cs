@@ -11,9 +11,18 @@ public static class InitialLoadManager
 {
     private const BindingFlags StaticMethods = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-    // Every assembly the engine counts as game code (each that references UnityEngine), as Unity
-    // scans all of a project's script assemblies.
-    private static Type[] GameTypes => Engine.GameAssemblies.SelectMany(a => a.GetTypes()).ToArray();
+    // Every loaded assembly that can hold game code (this one and each that references it), as
+    // Unity scans all of a project's script assemblies.
+    private static Type[] GameTypes
+    {
+        get
+        {
+            var game = typeof(InitialLoadManager).Assembly.GetName().Name;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a.GetName().Name == game || a.GetReferencedAssemblies().Any(r => r.Name == game))
+                .SelectMany(a => a.GetTypes()).ToArray();
+        }
+    }
 
     [RuntimeInitializeOnLoadMethod]
     private static void RunDelayedLoadMethods()

@@ -24,7 +24,7 @@ namespace UnityEngine
         private static float _fixedAccumulator;
 
         /// <summary>The assemblies that hold game code: every loaded one that references UnityEngine.</summary>
-        public static IEnumerable<Assembly> GameAssemblies
+        internal static IEnumerable<Assembly> GameAssemblies
         {
             get
             {
