@@ -10,8 +10,6 @@ namespace UnityEngine
         [SerializeField] private RuntimeAnimatorController m_Controller;
         private readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-        private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-        private string _state;
         private double _stateTime;
 
         public float speed { get; set; } = 1f;
@@ -37,24 +35,17 @@ namespace UnityEngine
         }
 
         public void SetInteger(string name, int value) => _ints[name] = value;
-        public int GetInteger(string name) => _ints.TryGetValue(name, out var v) ? v : 0;
         public void SetBool(string name, bool value) => _bools[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
-        public void SetFloat(string name, float value) => _floats[name] = value;
-        public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
-
-        /// <summary>Sets the trigger; with no state machine to consume it, it stays set (GetBool reads it).</summary>
-        public void SetTrigger(string name) => _bools[name] = true;
 
         /// <summary>Starts the named state from its beginning.</summary>
         public void Play(string stateName)
         {
-            _state = stateName;
             _stateTime = 0;
         }
 
         /// <summary>The current state (every layer shares it).</summary>
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo((float)_stateTime, _state);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo((float)_stateTime);
 
         private void OnEnable()
         {
@@ -80,18 +71,13 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         private readonly float _normalizedTime;
-        private readonly string _name;
 
-        internal AnimatorStateInfo(float normalizedTime, string name)
+        internal AnimatorStateInfo(float normalizedTime)
         {
             _normalizedTime = normalizedTime;
-            _name = name;
         }
 
         public float normalizedTime => _normalizedTime;
-
-        /// <summary>Whether this is the state last started with Animator.Play(name).</summary>
-        public bool IsName(string name) => _name != null && _name == name;
     }
 
     /// <summary>A blank controller asset.</summary>

@@ -5,13 +5,8 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        [SerializeField] private float m_Length;
-
-        /// <summary>Seconds; 0 for a blank clip.</summary>
-        public float length => m_Length;
-
-        /// <summary>A clip of the given length (stand-in only: Unity's Create takes samples).</summary>
-        public static AudioClip Create(string name, float length) => new AudioClip { name = name, m_Length = length };
+        /// <summary>Seconds; 0, as every clip here is blank.</summary>
+        public float length => 0;
     }
 
     public class AudioSource : Behaviour

@@ -1,6 +1,4 @@
 // Stand-in for Unity's Camera, Canvas and RectTransform: nothing is drawn; they keep their state.
-using System.Linq;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -8,9 +6,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float farClipPlane = 1000f;
         public float nearClipPlane = 0.3f;
-
-        /// <summary>The first enabled camera in the scene (the stand-in has no tags), or null.</summary>
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
     }
 
     public enum RenderMode

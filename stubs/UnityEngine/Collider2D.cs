@@ -66,13 +66,11 @@ namespace UnityEngine
 
         /// <summary>The colliders this one touched at the last physics step, triggers included.</summary>
         public int GetContacts(Collider2D[] results) => Physics2D.Contacts(this, results);
-
-        public bool IsTouching(Collider2D other) => Physics2D.Touching(this, other);
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         internal override Vector2[] LocalCorners() => Box(offset, size);
     }

@@ -22,13 +22,9 @@ namespace UnityEngine
             set { if (_gameObject != null) _gameObject.name = value; }
         }
 
-        public string tag => _gameObject.tag;
-
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
 
@@ -39,8 +35,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -69,8 +63,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(message, false);
         public static void Log(object message, Object context) => Write(message, false);
-        public static void LogWarning(object message) => Write(message, false);
-        public static void LogWarning(object message, Object context) => Write(message, false);
         public static void LogError(object message) => Write(message, true);
         public static void LogError(object message, Object context) => Write(message, true);
         public static void LogException(Exception exception) => Write(exception, true);

@@ -151,7 +151,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a message to every enabled behaviour on the object, as physics and SendMessage do.</summary>
+        /// <summary>Sends a message to every enabled behaviour on the object, as physics does.</summary>
         internal static void SendMessage(GameObject go, string message, object arg)
         {
             if (!go || !go.activeInHierarchy) return;

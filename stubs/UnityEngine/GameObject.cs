@@ -137,7 +137,5 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public void SendMessage(string methodName, object value = null) => Engine.SendMessage(this, methodName, value);
     }
 }

@@ -16,9 +16,6 @@ namespace UnityEngine
             else Held.Remove(key);
         }
 
-        /// <summary>Releases every key (stand-in only).</summary>
-        public static void ReleaseAll() => Held.Clear();
-
         public static bool GetKey(KeyCode key) => _thisFrame.Contains(key);
 
         public static bool GetKeyDown(KeyCode key) => _thisFrame.Contains(key) && !_lastFrame.Contains(key);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem: nothing is simulated; it keeps its state and counts what it emits.
+// Stand-in for Unity's ParticleSystem: nothing is simulated or emitted; it keeps its state.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -8,12 +8,8 @@ namespace UnityEngine
         [SerializeField] private MinMaxCurve m_StartSpeed = 5f;
         [SerializeField] private MinMaxCurve m_StartLifetime = 5f;
         private bool _playing;
-        private int _count;
 
         public bool isPlaying => _playing;
-
-        /// <summary>Everything emitted since the last Clear.</summary>
-        public int particleCount => _count;
 
         public MainModule main => new MainModule(this);
 
@@ -21,12 +17,9 @@ namespace UnityEngine
 
         public void Stop() => _playing = false;
 
-        public void Clear() => _count = 0;
+        public void Clear() { }
 
-        public void Emit(int count)
-        {
-            if (count > 0) _count += count;
-        }
+        public void Emit(int count) { }
 
         public void Emit(EmitParams emitParams, int count) => Emit(count);
 

@@ -76,9 +76,6 @@ namespace UnityEngine
             else IgnoredPairs.Remove(Key(a, b));
         }
 
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) =>
-            !ReferenceEquals(a, null) && !ReferenceEquals(b, null) && IgnoredPairs.Contains(Key(a, b));
-
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;
@@ -272,9 +269,6 @@ namespace UnityEngine
             }
             return n;
         }
-
-        internal static bool Touching(Collider2D self, Collider2D other) =>
-            !ReferenceEquals(self, null) && !ReferenceEquals(other, null) && _index.ContainsKey(Key(self, other));
 
         private static List<Collider2D> LiveColliders()
         {

@@ -25,7 +25,6 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Sprite sprite;
-        public bool flipX;
     }
 
     /// <summary>A blank sprite asset.</summary>
@@ -46,9 +45,6 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) => _colors[name] = value;
-
-        /// <summary>The colour last set under that name; clear when none was set.</summary>
-        public Color GetColor(string name) => _colors.TryGetValue(name, out var c) ? c : default;
     }
 
     public class LineRenderer : Renderer

@@ -16,8 +16,6 @@ namespace UnityEngine.Events
         /// <summary>Removes every registration of that method on that target.</summary>
         public void RemoveListener(UnityAction call) => _listeners.RemoveAll(l => l.Equals(call));
 
-        public void RemoveAllListeners() => _listeners.Clear();
-
         public void Invoke()
         {
             foreach (var listener in _listeners.ToArray()) listener?.Invoke();

@@ -37,7 +37,7 @@ namespace UnityEngine.UI
         }
 
         public Selectable FindSelectableOnUp() => FindSelectable(Vector2.up);
-        public Selectable FindSelectableOnDown() => FindSelectable(Vector2.down);
+        public Selectable FindSelectableOnDown() => FindSelectable(new Vector2(0, -1));
         public Selectable FindSelectableOnLeft() => FindSelectable(Vector2.left);
         public Selectable FindSelectableOnRight() => FindSelectable(Vector2.right);
 
