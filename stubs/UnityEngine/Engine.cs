@@ -24,7 +24,7 @@ namespace UnityEngine
         private static float _fixedAccumulator;
 
         /// <summary>The assemblies that hold game code: every loaded one that references UnityEngine.</summary>
-        public static IEnumerable<Assembly> GameAssemblies
+        internal static IEnumerable<Assembly> GameAssemblies
         {
             get
             {
@@ -151,7 +151,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a message to every enabled behaviour on the object, as physics and SendMessage do.</summary>
+        /// <summary>Sends a message to every enabled behaviour on the object, as physics does.</summary>
         internal static void SendMessage(GameObject go, string message, object arg)
         {
             if (!go || !go.activeInHierarchy) return;
