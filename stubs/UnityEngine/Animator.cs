@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator: keeps its parameters, speed and the current state's time; nothing is animated
+// Stand-in for Unity's Animator: keeps its bool parameters, speed and the current state's time; nothing is animated
 // but the clip's keys that switch objects under it on and off.
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
-        private readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         private double _stateTime;
 
@@ -34,7 +33,8 @@ namespace UnityEngine
             set => m_Controller = value;
         }
 
-        public void SetInteger(string name, int value) => _ints[name] = value;
+        /// <summary>Nothing reads integer parameters here, so none is kept.</summary>
+        public void SetInteger(string name, int value) { }
         public void SetBool(string name, bool value) => _bools[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
 

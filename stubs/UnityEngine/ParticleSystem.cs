@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public void Emit(int count) { }
 
-        public void Emit(EmitParams emitParams, int count) => Emit(count);
+        public void Emit(EmitParams emitParams, int count) { }
 
         private void OnEnable()
         {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's renderers, sprites, materials and gizmos: nothing is drawn; they keep their state.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -34,17 +33,15 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-
         public Material() { }
 
         public Material(Material source)
         {
             name = source.name;
-            foreach (var pair in source._colors) _colors[pair.Key] = pair.Value;
         }
 
-        public void SetColor(string name, Color value) => _colors[name] = value;
+        /// <summary>Nothing reads a material's colours here, so none is kept.</summary>
+        public void SetColor(string name, Color value) { }
     }
 
     public class LineRenderer : Renderer
