@@ -22,7 +22,12 @@ namespace Play
             pc.Team = Team.Player;
             Object("Sprite", floaty.transform.position, floaty.transform).AddComponent<SpriteRenderer>();
             floaty.AddComponent<CameraTrackTarget>();
-            floaty.AddComponent<UsableComponent>().OnUse += user => DialogueManager.StartDialogue("GAMESTART", user);
+            // A use during a running conversation (the tutorial unfreezes players while GAMESTART stays
+            // active) does not start it again.
+            floaty.AddComponent<UsableComponent>().OnUse += user =>
+            {
+                if (!DialogueManager.Instance.Active) DialogueManager.StartDialogue("GAMESTART", user);
+            };
 
             var tutorial = new GameObject("TutorialAssets").AddComponent<TutorialAssetComponent>();
             tutorial.Floaty = pc;

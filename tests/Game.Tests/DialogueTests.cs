@@ -149,8 +149,12 @@ namespace Game.Tests
             Step(2);
             Hold(1, KeyCode.S);
             Hold(5, KeyCode.Return);
-            Step(60);
+            // A new press during the tutorial's fade, with the players unfrozen beside Floaty.
+            Step(30);
+            Hold(1, KeyCode.Return);
+            Step(120);
             Assert.True(Said("chose: No, could you show me?"));
+            Assert.True(Said("Movement is controlled with the <b>Left Stick</b>."));
             Assert.False(Said("Exception"));
         }
 
