@@ -187,6 +187,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LungeKickStartsFromItsIdealSevenUnits()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(GlobalConfig.FilePath));
+            File.WriteAllText(GlobalConfig.FilePath, "Boss1.Phase1.AttackInterval = 0.25\n");
+            Enter(1);
+            File.Delete(GlobalConfig.FilePath);
+            // A unit from the boss's sprite: it backs off to the lunge kick's 7 units first.
+            _hero.transform.position += Vector3.up;
+            Assert.True(Run(30, () => AttackName() == "Boss1LungeKick"));
+
+            var sprite = _boss.Anim.Anim.GetComponent<Renderer>().bounds;
+            Assert.InRange(Vector3.Distance(sprite.ClosestPoint(_hero.transform.position), _hero.transform.position), 6.5f, 7.5f);
+        }
+
+        [Fact]
         public void CutterProjectilesHitThePlayerFromAfar()
         {
             Enter(1);

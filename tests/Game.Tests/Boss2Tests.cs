@@ -228,6 +228,11 @@ namespace Game.Tests
             Assert.Equal(255, Boss.Health.CurrentHealth);
             Step(600);
             Assert.Equal(260, Boss.Health.CurrentHealth);
+
+            // With the boss gone the healer has no one to heal, and goes on quietly.
+            UnityEngine.Object.Destroy(Boss.gameObject);
+            Step(600);
+            Assert.DoesNotContain(Log, l => l.Contains("Exception"));
         }
 
         [Fact]

@@ -191,6 +191,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Phase3AttacksAtOnceFromWithinTwoUnitsOfTheEdge()
+        {
+            Fight();
+            Hurt(79);
+            // Held 1.5 units below the north edge, which both edge attacks count as in range.
+            for (int i = 0; i < 180 && !Floaty.Attacker.CurrentAttack; i++)
+            {
+                Floaty.transform.position = new Vector3(0, 6.5f, 6.5f);
+                Step();
+            }
+            Assert.IsType<Boss3Hadouken>(Floaty.Attacker.CurrentAttack);
+        }
+
+        [Fact]
         public void WeakPhaseBelow10PercentSlapsOnlyWhenAnEnemyIsNear()
         {
             Fight();

@@ -310,7 +310,7 @@ namespace AI.Boss1
                         // the target is lost, so it does not flip each frame.
                         if (_tgOp == Conditions.ConditionOp.Count)
                         {
-                            if (distance <= DesiredDistance)
+                            if (distance <= DesiredDistance * DesiredDistance)
                             {
                                 _tgOp = Conditions.ConditionOp.GreaterEqual;
                             }
@@ -338,11 +338,11 @@ namespace AI.Boss1
                             break;
                         case Conditions.ConditionOp.Less:
                         case Conditions.ConditionOp.LessEqual:
-                            condition = distance <= DesiredDistance || GetMoveVector().magnitude < 0.1f;
+                            condition = distance <= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < 0.1f;
                             break;
                         case Conditions.ConditionOp.Greater:
                         case Conditions.ConditionOp.GreaterEqual:
-                            condition = distance >= DesiredDistance || GetMoveVector().magnitude < 0.1f;
+                            condition = distance >= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < 0.1f;
                             break;
                     }
 

@@ -85,7 +85,7 @@ namespace AI.Boss2
 
 		public override Vector2 GetMoveVector()
 		{
-			if (_attacking || !Target)
+			if (Attacking || !Target)
 			{
 				return Vector2.zero;
 			}

@@ -70,7 +70,7 @@ namespace AI.Boss2
 
         public override void FixedUpdate()
         {
-            if (_lastHeal < Time.timeSinceLevelLoad)
+            if (Target && _lastHeal < Time.timeSinceLevelLoad)
             {
                 if (Target.Health.CurrentHealth < Target.Health.BaseHealth)
                 {

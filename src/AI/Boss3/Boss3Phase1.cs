@@ -281,7 +281,7 @@ namespace AI.Boss3
                     if (_targetAttack.DistanceComparison == Conditions.ConditionOp.Count)
                     {
                         if (_tgOp == Conditions.ConditionOp.Count)
-                            _tgOp = distFromCenter <= DesiredDistance ?
+                            _tgOp = distFromCenter <= DesiredDistance * DesiredDistance ?
                                 Conditions.ConditionOp.GreaterEqual :
                                 Conditions.ConditionOp.LessEqual;
                     }
@@ -303,11 +303,11 @@ namespace AI.Boss3
                             break;
                         case Conditions.ConditionOp.Less:
                         case Conditions.ConditionOp.LessEqual:
-                            atk = distFromCenter <= DesiredDistance || GetMoveVector().magnitude < .1f;
+                            atk = distFromCenter <= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < .1f;
                             break;
                         case Conditions.ConditionOp.Greater:
                         case Conditions.ConditionOp.GreaterEqual:
-                            atk = distFromCenter >= DesiredDistance || GetMoveVector().magnitude < .1f;
+                            atk = distFromCenter >= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < .1f;
                             break;
                     }
 
