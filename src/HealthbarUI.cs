@@ -67,12 +67,12 @@ public class HealthbarUI : MonoBehaviour
             if (OnlyShowOnDamage)
             {
                 // Child images, including inactive ones, are gathered once, and the image on this
-                // object is added if it is missing.
+                // object, if it has one, is added if it is missing.
                 if (Images == null || Images.Count == 0)
                 {
                     Images = new System.Collections.Generic.List<Image>(GetComponentsInChildren<Image>(true));
                     var exists = GetComponent<Image>();
-                    if (!Images.Contains(exists))
+                    if (exists && !Images.Contains(exists))
                     {
                         Images.Add(exists);
                     }

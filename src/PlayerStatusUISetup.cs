@@ -12,7 +12,7 @@ public class PlayerStatusUISetup : SingletonBehavior<PlayerStatusUISetup>
         {
             foreach (var item in Instance.Spawned)
             {
-                if (item.Player == ply)
+                if (item && item.Player == ply)
                 {
                     return item;
                 }

@@ -55,13 +55,15 @@ public class SoundManagerSpawnedAudioSource : MonoBehaviour
             Source.volume = volume;
             Source.pitch = pitch;
             Track = follow;
-            // Recycling is driven by wall time plus the clip length, with no pitch adjustment; at
-            // pitch 2 a 4 s clip ends after 2 s but is held until 4 s.
-            RecycleTime = Time.time + clip.length;
+            // Recycling is driven by game time plus the clip length scaled by pitch; at pitch 0.5 a
+            // 4 s clip plays for 8 s and is held until then.
+            RecycleTime = Time.time + clip.length / Mathf.Abs(pitch);
         }
         else
         {
             Debug.LogError("SoundManager.Setup called with null sound", this);
+            // Nothing plays, so the leased source goes back to the pool on its next Update.
+            RecycleTime = Time.time;
         }
     }
 

@@ -116,11 +116,10 @@ public class SpawnPlayers : SingletonBehavior<SpawnPlayers>
 
             go.name = "Player " + 0;
             go.AddComponent<AnyInputComponent>(); // Enables debug input
-            // The player is added to Spawned only when OnPlayerSpawn has listeners; without them,
-            // PlayerList stays empty.
+            // The player is added to Spawned whether or not OnPlayerSpawn has listeners.
+            Spawned.Add(go.GetComponent<PlayerController>());
             if (OnPlayerSpawn != null)
             {
-                Spawned.Add(go.GetComponent<PlayerController>());
                 OnPlayerSpawn(go.GetComponent<PlayerController>(), 0);
             }
 
@@ -167,11 +166,11 @@ public class SpawnPlayers : SingletonBehavior<SpawnPlayers>
                 SingletonBehavior<PlayerJoinState>.Instance.Joins[i] = jd;
 
 
-                // As in the debug path, Spawned fills only when OnPlayerSpawn has listeners, so
-                // player i's position in Spawned can differ from i.
+                // As in the debug path, Spawned fills whether or not OnPlayerSpawn has listeners;
+                // a skipped prefab above still makes player i's position in Spawned differ from i.
+                Spawned.Add(pc);
                 if (OnPlayerSpawn != null)
                 {
-                    Spawned.Add(pc);
                     OnPlayerSpawn(pc, i);
                 }
             }

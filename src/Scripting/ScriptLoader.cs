@@ -43,7 +43,7 @@ namespace Scripting {
 							for (int i = 0; i < Math.Min(par.Length, arr.Length); i++) {
 								var dyn = arr[i];
 								var obj = dyn.ToObject(par[i].ParameterType);
-								if (dyn == null) {
+								if (obj == null) {
 									throw new ArgumentException("Invalid argument (" + i + ") for lua->C# call to " + type.Name + "." + method.Name);
 								}
 								parameters[i] = obj;
@@ -104,7 +104,8 @@ namespace Scripting {
 			}
 			try {
 				var txt = File.ReadAllText(path);
-				var noComments = Regex.Replace(txt, @"((//(\\\n|[^\n])*\n)|(/\*[\s\S]*?\*/))", string.Empty);
+				// C-style comments are stripped; Lua strings and "--" comments are kept whole.
+				var noComments = Regex.Replace(txt, @"(""(\\.|[^""\\\n])*""|'(\\.|[^'\\\n])*'|\[(=*)\[[\s\S]*?\]\4\]|--[^\n]*)|((//(\\\n|[^\n])*\n?)|(/\*[\s\S]*?\*/))", m => m.Groups[1].Success ? m.Value : string.Empty);
 				var name = DirectoryEx.MakeRelativePath(ScriptPath, path);
 				LuaEnvironment.DoString(noComments, codeFriendlyName:name);
 				if ( OnScriptLoaded != null)

@@ -263,6 +263,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(0, 1), TutorialAssetComponent.Instance.Floaty.transform.position);
             Assert.Empty(PlayerManager.GetEnemiesOf(Team.Player));
             Assert.False(OverlayTextManager.Instance);
+            Assert.False(Player.Health.NoDeath);
         }
     }
 }

@@ -31,6 +31,12 @@ namespace Game.Tests
             Assert.Same(players[1].gameObject, state.Joins[1].PlayerObject);
             Assert.True((players[2].transform.position - new Vector3(0, -4)).magnitude < 1);
             Assert.Equal(3, PlayerManager.PlayerCount);
+
+            // With nobody listening for spawns, the players are listed all the same.
+            SceneManager.RegisterScene("Unwatched", () => Play.Levels.Players(new Vector3(0, -4)));
+            SceneManager.LoadScene("Unwatched");
+            Step(1);
+            Assert.Equal(new[] { "Player 1", "Player 2", "Player 3" }, SpawnPlayers.PlayerList.Select(p => p.name));
         }
 
         [Fact]
@@ -56,6 +62,12 @@ namespace Game.Tests
             Step(1);
             Assert.Single(Object.FindObjectsOfType<PlayerController>());
             Assert.IsType<KeyboardInputComponent>(SpawnPlayers.PlayerList.Single().Input);
+
+            // The debug player is listed even with nobody listening for spawns.
+            SceneManager.RegisterScene("Unwatched", () => Play.Levels.Players(new Vector3(0, -4)));
+            SceneManager.LoadScene("Unwatched");
+            Step(1);
+            Assert.IsType<AnyInputComponent>(SpawnPlayers.PlayerList.Single().Input);
         }
 
         [Fact]

@@ -198,15 +198,31 @@ namespace Game.Tests
             float Alpha(string path) => card.transform.Find(path).GetComponent<Image>().color.a;
 
             Assert.Equal(("Cast", "Stab"), (Text("Weapon/Light"), Text("Weapon/Heavy")));
+            // The health bar's own object has no image: only its children show while it catches up.
+            card.Health.OnlyShowOnDamage = true;
             pc.Health.TakeDamage(new DamageInfo { BaseAmount = 20 });
             pc.PlayerAssignment.AmmoCount = 3;
             Hold(1, KeyCode.Q);
+            Assert.True(card.Health.ForegroundImage.enabled);
             Hold(1, KeyCode.X);
             Step(120);
             Assert.Equal(("70", "Enchant", "Slash"), (Text("Health/Text"), Text("Weapon/Light"), Text("Weapon/Heavy")));
             Assert.Equal(0.7f, card.Health.ForegroundImage.fillAmount, 2);
             Assert.Equal(3, card.GetComponentsInChildren<AmmoUI>().Single().SpawnedImages.Count);
             Assert.Equal((0.3f, 1f), (Alpha("Element/Fire"), Alpha("Element/Water")));
+            Assert.False(card.Health.ForegroundImage.enabled);
+            Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+        }
+
+        [Fact]
+        public void APlayerAfterAJoinWithNoPrefabStillFindsItsCard()
+        {
+            var state = Play.Levels.Join(2);
+            state.PlayerPrefabs.Add(null);
+            state.Joins[0] = new PlayerJoin { PlayerPrefabID = 1 };
+            var pc = Arena();
+            Assert.Contains("Error spawning player prefab 1", Log);
+            Assert.Equal("P2", Card(pc).CardText.text);
         }
     }
 }

@@ -90,6 +90,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CStyleCommentsAreStrippedButNotFromLuaStringsOrComments()
+        {
+            Start(("url.lua", "print('see http://a.b') // gone\n-- also http://a.b\nprint(\"x /* y */\") /* gone */\nprint([[//z]])\nprint('end') // gone"));
+            Assert.Contains("see http://a.b", Log);
+            Assert.Contains("x /* y */", Log);
+            Assert.Contains("//z", Log);
+            Assert.Contains("end", Log);
+        }
+
+        [Fact]
         public void CallHookCallsLuaHookCall()
         {
             Start();

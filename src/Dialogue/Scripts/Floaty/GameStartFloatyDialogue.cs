@@ -750,8 +750,13 @@ namespace Dialogue.Scripts.Floaty
 
             yield return ShowDialogueUI();
 
+            // Also clears NoDeath, left on from the earth exercise through the staged attack, so
+            // players can die again once the tutorial is over.
             foreach(var ply in PlayerManager.GetAllPlayers())
+            {
                 ply.Move.PreventWalk = false;
+                ply.Health.NoDeath = false;
+            }
             
             yield return OverlayController.Fade(1f, Color.black);
 
