@@ -189,6 +189,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InterruptedPunchAndWhirlpoolGiveTheWorldBackAndRunNoLaterStep()
+        {
+            Begin(0);
+            var punch = (Boss0Punch)Boss.Attacker.CurrentAttack;
+            Seconds(0.5f);
+            Boss.Attacker.Interrupt();
+            Assert.Equal(0, Boss.gameObject.layer);
+            Assert.Null(punch.Target);
+
+            Begin(3);
+            var whirlpool = (Boss0Whirlpool)Boss.Attacker.CurrentAttack;
+            Seconds(0.5f);
+            Boss.Attacker.Interrupt();
+            Seconds(3);
+            Assert.Equal(0, Boss.gameObject.layer);
+            Assert.False(whirlpool.Punching);
+            Assert.False(Boss.Anim.CoolingDown);
+        }
+
+        [Fact]
+        public void WhirlpoolWithoutParticlesStillGrindsAndEnds()
+        {
+            Boss.GetComponent<DemoBossAttackAssignment>().WhirlpoolParticles = null;
+            Player.transform.position = new Vector3(-1, -1);
+            Begin(3);
+            Seconds(3);
+            Assert.Null(Boss.Attacker.CurrentAttack);
+            Assert.Equal(0, Boss.gameObject.layer);
+            Assert.True(Player.Health.CurrentHealth < 100);
+            Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+        }
+
+        [Fact]
         public void LaserBeamBurnsThePlayerItWasAimedAt()
         {
             Player.transform.position = new Vector3(-10, -6);

@@ -120,6 +120,32 @@ namespace Game.Tests
             Step(30);
             Assert.True(Vector3.Distance(pool.transform.position, before) < Vector3.Distance(start, before));
             Assert.True(Vector3.Distance(Player.transform.position, start) < Vector3.Distance(before, start));
+
+            // 8 a second of contact, whatever the frame time when it was spawned.
+            float health = Player.Health.CurrentHealth;
+            for (int i = 0; i < 60; i++)
+            {
+                Player.transform.position = pool.transform.position;
+                Step();
+            }
+            Assert.Equal(8f, health - Player.Health.CurrentHealth, 1);
+        }
+
+        [Fact]
+        public void InterruptedAttacksLeaveNoRootsMinionsOrWhirlpoolAndEndTheirRecovery()
+        {
+            Quiet();
+            foreach (var index in new[] { Boss3AttackAssignment.AttackIndex.RootSlam, Boss3AttackAssignment.AttackIndex.MinionSpawn,
+                Boss3AttackAssignment.AttackIndex.Whirlpool, Boss3AttackAssignment.AttackIndex.Hadouken })
+            {
+                Begin(index);
+                Step(10);
+                Floaty.Attacker.Interrupt();
+            }
+            Step(300);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Projectile>());
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<PlayerController>(), p => p != Floaty && !p.IsPlayer);
+            Assert.False(Floaty.Anim.CoolingDown);
         }
         [Fact]
         public void GameEndRefusedTurnsFloatyHostileWithBossMusic()

@@ -114,6 +114,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EnchantWithNobodyToPickStillEnds()
+        {
+            // Without status cards the spawner lists nobody, so no player can be picked.
+            SceneManager.RegisterScene("Bare", () => Play.Levels.Players(new Vector3(0, -4)));
+            SceneManager.LoadScene("Bare");
+            Step(2);
+            var pc = PlayerManager.GetAllPlayers().Single();
+            Hold(1, KeyCode.Q);
+            Hold(10, KeyCode.J);
+            Step(20);
+            Assert.Null(pc.Attacker.CurrentAttack);
+        }
+
+        [Fact]
         public void AttunementChangesSpeedDefenceBlockingAndRegeneration()
         {
             var pc = Arena();

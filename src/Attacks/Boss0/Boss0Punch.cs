@@ -48,6 +48,7 @@ namespace Attacks.Boss0
         }
         [SerializeField]
         private List<NoCollidePair> noCollides = new List<NoCollidePair>();
+        private int oldLayer;
         public override void SetupAttack()
         {
             // Drop pairs left over from an earlier run before new ones are added.
@@ -66,9 +67,9 @@ namespace Attacks.Boss0
             }
 
             //Ignore collision between target and boss, so boss can go through them
-            int oldLayer = Player.gameObject.layer;
-            // The boss stays on this layer for the whole attack. The old layer is put back only in
-            // the final cooldown step.
+            oldLayer = Player.gameObject.layer;
+            // The boss stays on this layer for the whole attack. The old layer is put back in the
+            // final cooldown step, or on completion when the attack ends early.
             Player.gameObject.layer = LayerMask.NameToLayer("NoCollideWithWorld");
 
             // Every boss collider is paired with every target collider: 3 × 2 gives 6 pairs.
@@ -182,14 +183,16 @@ namespace Attacks.Boss0
             WindingUp = false;
             CoolingDown = false;
             
-            // Also runs on interrupt, so collision with the target is restored even if the punch
-            // never landed.
+            // Also runs on interrupt, so collision with the target and the world is restored and
+            // the target cleared even if the punch never landed.
             foreach (var item in noCollides)
             {
                 //Restore collision with target
                 Physics2D.IgnoreCollision(item.one, item.two, false);
             }
             noCollides.Clear();
+            Player.gameObject.layer = oldLayer;
+            Target = null;
         }
     }
 }

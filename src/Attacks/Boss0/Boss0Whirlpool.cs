@@ -31,6 +31,7 @@ namespace Attacks.Boss0
         public float CooldownTime = 0.4f;
         //Speed at which the boss moves to the center
         public float TeleportSpeed = 20f;
+        private int oldLayer;
 
         public override void SetupAttack()
         {
@@ -41,9 +42,9 @@ namespace Attacks.Boss0
             }
 
             //Stop the boss colliding with the world
-            int oldLayer = Player.gameObject.layer;
-            // The boss ignores the world for the whole attack. The old layer is put back only in
-            // the final cooldown step.
+            oldLayer = Player.gameObject.layer;
+            // The boss ignores the world for the whole attack. The old layer is put back in the
+            // final cooldown step, or on completion when the attack ends early.
             Player.gameObject.layer = LayerMask.NameToLayer("NoCollideWithWorld");
 
             //Anim
@@ -52,15 +53,19 @@ namespace Attacks.Boss0
             Punching = false;
             _Following = true;
 
-            // Only the final cooldown step checks IsCurrentAttack. The earlier steps run
-            // regardless.
+            // Each delayed step checks IsCurrentAttack, so once the attack is interrupted no later
+            // step runs.
             RunDelayed(() =>
             {
+                //If this ceases to be the current attack, ignore the order
+                if (!IsCurrentAttack) return;
                 SoundManager.PlaySpatialSound(transform.position, "Sounds/Bosses/Boss0/Boss0_Whirlwind_1", transform, MixerGroups.Master.Diagetic.Enemies.Mixer, 0.6f);
                 _Following = false;
 
                 RunDelayed(() =>
                 {
+                    //If this ceases to be the current attack, ignore the order
+                    if (!IsCurrentAttack) return;
                     Punching = true;
 
                     //Shake
@@ -70,16 +75,23 @@ namespace Attacks.Boss0
                     Player.Anim.WindingUp = false;
 
                     //Particles end
-                    RunDelayed(() =>
+                    if (Assignment.WhirlpoolParticles)
                     {
-                        // This is scheduled at PunchLoopTime minus the particle lifetime plus 0.1.
-                        // With 1.2 and 0.5, it stops at 0.8s, so the last particles die about 0.1s
-                        // after damage ends.
-                        Assignment.WhirlpoolParticles.Stop();
-                    }, PunchLoopTime - Assignment.WhirlpoolParticles.main.startLifetime.constant + 0.1f);
+                        RunDelayed(() =>
+                        {
+                            //If this ceases to be the current attack, ignore the order
+                            if (!IsCurrentAttack) return;
+                            // This is scheduled at PunchLoopTime minus the particle lifetime plus 0.1.
+                            // With 1.2 and 0.5, it stops at 0.8s, so the last particles die about 0.1s
+                            // after damage ends.
+                            Assignment.WhirlpoolParticles.Stop();
+                        }, PunchLoopTime - Assignment.WhirlpoolParticles.main.startLifetime.constant + 0.1f);
+                    }
 
                     RunDelayed(() =>
                     {
+                        //If this ceases to be the current attack, ignore the order
+                        if (!IsCurrentAttack) return;
                         Punching = false;
                         Player.Anim.CoolingDown = true;
 
@@ -104,9 +116,11 @@ namespace Attacks.Boss0
         }
         public override void OnAttackCompleted()
         {
-            if (Assignment.WhirlpoolParticles.isPlaying) Assignment.WhirlpoolParticles.Stop();
+            if (Assignment.WhirlpoolParticles && Assignment.WhirlpoolParticles.isPlaying) Assignment.WhirlpoolParticles.Stop();
             WindingUp = false;
             CoolingDown = false;
+            // Also runs on interrupt, so the boss collides with the world again.
+            Player.gameObject.layer = oldLayer;
         }
         public override void FixedUpdate()
         {

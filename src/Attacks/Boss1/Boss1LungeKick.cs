@@ -138,8 +138,8 @@ namespace Attacks.Boss1
             
             ScreenShake.AddScreenShake(5f, 0.65f, 4f);
 
-            // If KickDamageDelay exceeds the damage window, this runs after the off callback and
-            // damage stays on until completion.
+            // If KickDamageDelay exceeds the damage window, the off callback waits for it, so the
+            // window is empty rather than lasting until completion.
             RunDelayed(() => { Kicking = true; }, KickDamageDelay);
 
             RunDelayed(() =>
@@ -147,7 +147,7 @@ namespace Attacks.Boss1
                 // The lunge sound fades as damage ends, not when the attack completes.
                 snd.FadeOut(1f);
                 Kicking = false;
-            }, Mathf.Min(KickDamageTime, KickTime));
+            }, Mathf.Max(KickDamageDelay, Mathf.Min(KickDamageTime, KickTime)));
             
             RunDelayed(StartRecover, KickTime);
         }

@@ -145,12 +145,12 @@ namespace Attacks.Boss1
             
             ScreenShake.AddScreenShake(5f, 0.5f, 5f);
 
-            // If KickDamageDelay is past this time, Kicking is set after this callback and stays
-            // on until the attack completes.
+            // If KickDamageDelay is past this time, this callback waits for it, so Kicking does
+            // not stay on through the recovery.
             RunDelayed(() =>
             {
                 Kicking = false;
-            }, Mathf.Min(KickDamageTime, KickTime));
+            }, Mathf.Max(KickDamageDelay, Mathf.Min(KickDamageTime, KickTime)));
             
             RunDelayed(StartRecover, KickTime);
         }

@@ -109,10 +109,10 @@ namespace Attacks.Boss1
                 else if (TargetCollider && canHitWorld)
                 {
                     ContactFilter2D filter = new ContactFilter2D();
-                    filter.useTriggers = false;
-                    // SetLayerMask comes after NoFilter, so the World mask is the filter left in
-                    // effect.
+                    // SetLayerMask and useTriggers come after NoFilter, so the World mask without
+                    // triggers is the filter left in effect.
                     filter.NoFilter();
+                    filter.useTriggers = false;
                     filter.SetLayerMask(LayerMask.GetMask("World"));
 
                     int hit = TargetCollider.OverlapCollider(filter, worldHits);

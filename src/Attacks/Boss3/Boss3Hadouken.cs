@@ -102,8 +102,8 @@ namespace Attacks.Boss3
         }
 
         /// <summary>
-        /// Ends the attack at once; OnAttackCompleted clears all phase flags so a pending step
-        /// finds nothing to act on.
+        /// Ends the attack at once; OnAttackCompleted clears all phase flags and each pending step,
+        /// finding the attack no longer current, does nothing.
         /// </summary>
         public override void Interrupt()
         {
@@ -179,6 +179,7 @@ namespace Attacks.Boss3
             WindingUp = true;
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 StartFire();
             }, WindupTime);
         }
@@ -190,10 +191,12 @@ namespace Attacks.Boss3
             ScreenShake.AddScreenShake(5f, 0.5f, 5f);
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 Flaming = false;
             }, Mathf.Min(KickDamageTime, KickTime));
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 StartRecover();
             }, KickTime);
         }
@@ -203,6 +206,7 @@ namespace Attacks.Boss3
             CoolingDown = true;
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 CompleteAttack();
             }, RecoverTime);
         }

@@ -75,6 +75,8 @@ namespace Attacks.Boss3
             base.OnAttackCompleted();
             WindingUp = false;
             CoolingDown = false;
+            // The next run's first spawn must not stop a pooled source now playing another sound.
+            sound = null;
         }
 
         void Windup()
@@ -82,6 +84,8 @@ namespace Attacks.Boss3
             WindingUp = true;
             RunDelayed(() =>
             {
+                // Each delayed step is dropped once the attack is no longer current.
+                if (!IsCurrentAttack) return;
                 WindingUp = false;
                 Loop();
             }, WindupTime);
@@ -98,6 +102,9 @@ namespace Attacks.Boss3
                 var offset = (Vector3.up * Mathf.Sin(angle) + Vector3.right * Mathf.Cos(angle)) * SpawnDistance;
                 RunDelayed(() =>
                 {
+                    if (!IsCurrentAttack) return;
+                    // The previous spawn's sound gives way to this one's.
+                    if (sound) sound.Stop();
                     sound = SoundManager.PlaySpatialSound(transform.position, "Sounds/Bosses/Boss3/Boss3_MinionSpawn_1", null, MixerGroups.Master.Diagetic.Enemies.Mixer, 0.6f, 1.5f);
                     var obj = Instantiate(Assignment.MinionPrefabs.Random(), transform.position + offset, Quaternion.identity);
                     var pc = obj.GetComponentInChildren<PlayerController>();
@@ -107,10 +114,10 @@ namespace Attacks.Boss3
                         pc.Team = Player.Team;
                     }
                 }, i / LoopTime);
-                sound.Stop();
             }
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 fading = true;
                 Cooldown();
             }, LoopTime);
@@ -121,6 +128,7 @@ namespace Attacks.Boss3
             CoolingDown = true;
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 CompleteAttack();
             }, CooldownTime);
         }

@@ -113,6 +113,8 @@ namespace Attacks.Boss3
             WindingUp = true;
             RunDelayed(() =>
             {
+                // Each delayed step is dropped once the attack is no longer current.
+                if (!IsCurrentAttack) return;
                 WindingUp = false;
                 Loop();
             }, WindupTime);
@@ -132,6 +134,7 @@ namespace Attacks.Boss3
             }
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 foreach (var pos in positions)
                 {
                     var obj = Instantiate(RootPrefab, pos, Quaternion.identity);
@@ -153,6 +156,7 @@ namespace Attacks.Boss3
             }, SpawnDelay);
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 fading = true;
                 Firing = false;
                 Cooldown();
@@ -164,6 +168,7 @@ namespace Attacks.Boss3
             CoolingDown = true;
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 CompleteAttack();
             }, CooldownTime);
         }

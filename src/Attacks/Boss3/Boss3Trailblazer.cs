@@ -122,11 +122,9 @@ namespace Attacks.Boss3
                 }
                 else if (TargetCollider && canHitWorld)
                 {
-                    ContactFilter2D filter = new()
-                    {
-                        useTriggers = false
-                    };
+                    ContactFilter2D filter = new();
                     filter.NoFilter();
+                    filter.useTriggers = false;
                     filter.SetLayerMask(LayerMask.GetMask("World"));
                     // Any overlap with a "World" layer collider counts as hitting a wall and
                     // starts recovery.

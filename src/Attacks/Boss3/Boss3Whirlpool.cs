@@ -45,20 +45,23 @@ namespace Attacks.Boss3
 
         private void StartKick()
         {
+            // Each delayed step is dropped once the attack is no longer current.
+            if (!IsCurrentAttack) return;
             WindingUp = false;
             ScreenShake.AddScreenShake(2, 0.5f, 6);
 
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 var whirlpool = UnityEngine.Object.Instantiate(Assignment.WhirlpoolPrefab, Player.transform.position, Quaternion.identity);
                 // A reference to the spawned whirlpool is stored on the assignment so other code
                 // can find the active one.
                 Assignment.CurrWhirlpool = whirlpool;
                 var whirlpoolProj = whirlpool.GetComponent<Projectile>();
                 whirlpool.GetComponent<Boss3WhirlpoolProj>().Player = Player;
-                // Damage is scaled by the frame time at spawn, so the configured 8 acts as a rate
-                // per second of contact, not a per-hit value.
-                whirlpoolProj.Setup(Player.Attacker, whirlpoolProj.Speed, Damage * Time.deltaTime, whirlpoolProj.Type, false);
+                // Damage is scaled by the physics step, at which the projectile deals it, so the
+                // configured 8 acts as a rate per second of contact, not a per-hit value.
+                whirlpoolProj.Setup(Player.Attacker, whirlpoolProj.Speed, Damage * Time.fixedDeltaTime, whirlpoolProj.Type, false);
 
                 StartRecover();
             }, KickTime);
@@ -70,6 +73,7 @@ namespace Attacks.Boss3
 
             RunDelayed(() =>
             {
+                if (!IsCurrentAttack) return;
                 CompleteAttack();
             }, RecoverTime);
         }

@@ -75,8 +75,10 @@ namespace Attacks.Player
 
             SoundManager.PlaySpatialSound(transform.position, "Sounds/Player/Cast spell_enchanting", null, MixerGroups.Master.Diagetic.Players.Mixer, 0.6f, 0.7f);
 
-            // If no living player is found during the hold, Target is null at this point.
-            Target.Attacker.Enchant(SelectedDamageType);
+            // If no living player is found during the hold, Target is null at this point and
+            // nobody is enchanted.
+            if (Target)
+                Target.Attacker.Enchant(SelectedDamageType);
 
             Attacker.RunDelayed(() =>
             {
