@@ -116,11 +116,19 @@ namespace Game.Tests
         [Fact]
         public void EnchantWithNobodyToPickStillEnds()
         {
-            // Without status cards the spawner lists nobody, so no player can be picked.
-            SceneManager.RegisterScene("Bare", () => Play.Levels.Players(new Vector3(0, -4)));
+            // The spawner lists only one of the scene's two players; once it is dead, the other
+            // player's enchant finds nobody living to pick.
+            SceneManager.RegisterScene("Bare", () =>
+            {
+                for (int i = 0; i < 2; i++)
+                    Object.Instantiate(Resources.Load<GameObject>(Play.Levels.PlayerPrefab)).AddComponent<KeyboardInputComponent>();
+                Play.Levels.Players(new Vector3(0, -4));
+            });
             SceneManager.LoadScene("Bare");
             Step(2);
-            var pc = PlayerManager.GetAllPlayers().Single();
+            var listed = SpawnPlayers.PlayerList.Single();
+            var pc = PlayerManager.GetAllPlayers().Single(p => p != listed);
+            listed.Health.TakeDamage(new DamageInfo { BaseAmount = 1000 });
             Hold(1, KeyCode.Q);
             Hold(10, KeyCode.J);
             Step(20);
