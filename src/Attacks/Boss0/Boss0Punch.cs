@@ -53,6 +53,8 @@ namespace Attacks.Boss0
         {
             // Drop pairs left over from an earlier run before new ones are added.
             noCollides.Clear();
+            // Kept before any early end, so completion always puts back the layer the boss had.
+            oldLayer = Player.gameObject.layer;
             //If the target is null, pick one to target
             if (!Target)
             {
@@ -67,7 +69,6 @@ namespace Attacks.Boss0
             }
 
             //Ignore collision between target and boss, so boss can go through them
-            oldLayer = Player.gameObject.layer;
             // The boss stays on this layer for the whole attack. The old layer is put back in the
             // final cooldown step, or on completion when the attack ends early.
             Player.gameObject.layer = LayerMask.NameToLayer("NoCollideWithWorld");
