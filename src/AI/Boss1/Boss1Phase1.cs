@@ -26,7 +26,7 @@ namespace AI.Boss1
             // kick, 2 fire ring.
             PotentialAtk.Add(new AttackWrapper()
             {
-                Index = 0,
+                Index = (int)Boss1AttackAssignment.AttackIndex.Kick,
                 IdealDistance = 0.005f,
                 Weight = 12,
                 Cooldown = 4,
@@ -36,7 +36,7 @@ namespace AI.Boss1
             // 7 units.
             PotentialAtk.Add(new AttackWrapper()
             {
-                Index = 1,
+                Index = (int)Boss1AttackAssignment.AttackIndex.LungeKick,
                 IdealDistance = 7,
                 Weight = 12,
                 Cooldown = 4,
@@ -45,7 +45,7 @@ namespace AI.Boss1
             // HasInitialDelay keeps the ring unavailable for its first 12 seconds in this phase.
             PotentialAtk.Add(new AttackWrapper()
             {
-                Index = 2,
+                Index = (int)Boss1AttackAssignment.AttackIndex.FireRing,
                 IdealDistance = 0.5f,
                 Weight = 8,
                 Cooldown = 12,

@@ -30,7 +30,7 @@ namespace AI.Boss1
             NextAttack = Time.timeSinceLevelLoad + 1 ;
             PotentialAtk.Add(new AttackWrapper()
             {
-                Index = 3,
+                Index = (int)Boss1AttackAssignment.AttackIndex.TrailBlazer,
                 IdealDistance = 2,
                 Weight = 12,
                 Cooldown = 4,
@@ -56,7 +56,7 @@ namespace AI.Boss1
             });
 	        PotentialAtk.Add(new AttackWrapper()
 	        {
-		        Index = 4,
+		        Index = (int)Boss1AttackAssignment.AttackIndex.AirCutter,
 		        IdealDistance = 2,
 		        Weight = 12,
 		        Cooldown = 4,

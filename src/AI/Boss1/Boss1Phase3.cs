@@ -41,7 +41,7 @@ namespace AI.Boss1
 			NextAttack = Time.timeSinceLevelLoad + AttackInterval;
 			PotentialAtk.Add(new AttackWrapper()
 			{
-				Index = 6,
+				Index = (int)Boss1AttackAssignment.AttackIndex.Slam,
 				IdealDistance = 0.01f,
 				Weight = 12,
 				Cooldown = 4,
@@ -57,7 +57,7 @@ namespace AI.Boss1
 			// they end.
 			PotentialAtk.Add(new AttackWrapper()
 			{
-				Index = 8,
+				Index = (int)Boss1AttackAssignment.AttackIndex.Firestorm,
 				IdealDistance = float.PositiveInfinity,
 				Weight = 12,
 				Cooldown = 12,
@@ -66,7 +66,7 @@ namespace AI.Boss1
 			});
 			PotentialAtk.Add(new AttackWrapper()
 			{
-				Index = 7,
+				Index = (int)Boss1AttackAssignment.AttackIndex.Swoop,
 				IdealDistance = float.PositiveInfinity,
 				Weight = 12,
 				Cooldown = 12,

@@ -433,14 +433,14 @@ namespace AI.Boss3
             // Attack 0 is started only when no whirlpool exists yet.
             if (!Assignment.CurrWhirlpool)
             {
-                Player.SetAttackMode(0);
+                Player.SetAttackMode((int)Boss3AttackAssignment.AttackIndex.Whirlpool);
                 Player.Attacker.BeginAttack(Player.Attacker.LightAttack);
             }
             // With infinite IdealDistance and a Less or LessEqual test, the distance check always
             // passes, so both attacks fire as soon as they are chosen.
             PotentialAtk.Add(new AttackWrapper()
             {
-                Index = 1,
+                Index = (int)Boss3AttackAssignment.AttackIndex.Slice,
                 IdealDistance = float.PositiveInfinity,
                 Weight = 12f, 
                 Cooldown = 4f,
@@ -448,7 +448,7 @@ namespace AI.Boss3
             }); // choice
             PotentialAtk.Add(new AttackWrapper()
             {
-                Index = 2,  
+                Index = (int)Boss3AttackAssignment.AttackIndex.Hydropump,
                 IdealDistance = float.PositiveInfinity,
                 Weight = 12f,
                 Cooldown = 4f,

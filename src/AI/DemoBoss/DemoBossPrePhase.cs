@@ -63,13 +63,13 @@ namespace AI.DemoBoss
 			PotentialAtk.Clear();
 			AttackWrapper wrapper = new AttackWrapper()
 			{
-				Index = 0,
+				Index = (int)DemoBossAttack.Punch,
 				Weight = 100000f,
 				Cooldown = 0f,
 				CheckFunc = () => !_hasTransitioned,
 				OnSelect = () =>
 				{
-					Boss0Punch punch = Player.LightAttacks[0] as Boss0Punch;
+					Boss0Punch punch = Player.LightAttacks[(int)DemoBossAttack.Punch] as Boss0Punch;
 					if (punch != null)
 					{
 						// Zero windup on the first light attack slot, which is the Boss0Punch by

@@ -27,8 +27,8 @@ namespace InputSystem.XboxGamepad
     {
         public static int GamepadCount => 4;
 
-        private static readonly GamePadState[] Current = new GamePadState[4];
-        private static readonly GamePadState[] Previous = new GamePadState[4];
+        private static readonly GamePadState[] Current = new GamePadState[GamepadCount];
+        private static readonly GamePadState[] Previous = new GamePadState[GamepadCount];
         private static int _frame = -1;
 
         private static GamePadState State(int index, bool previous = false)
