@@ -216,8 +216,6 @@ public class AttackerComponent : MonoBehaviour
 
 	IEnumerator _RunDelayed(Action act, float delay, bool realtime = false)
 	{
-		// This was done due to safeness. I should make the end attack handle that.
-		BaseAttack attack = CurrentAttack;
 		if (realtime)
 		{
 			yield return new WaitForSecondsRealtime(delay);
@@ -244,10 +242,6 @@ public class AttackerComponent : MonoBehaviour
 	
 	IEnumerator _WaitFrames(Action act, int frames)
 	{
-		// This was done due to safeness. I should make the end attack handle that.
-		BaseAttack attack = CurrentAttack;
-		
-		
 		for (int i = 0; i < frames; i++)
 		{
 			yield return null;

@@ -48,8 +48,6 @@ public class Boss3WhirlpoolProj : MonoBehaviour
             // the owner.
             seekVelocity = Vector2.ClampMagnitude((Vector2)target.position - (Vector2)transform.position, 5);
 
-            Vector2 moveVec = Vector2.zero;
-
             float playerDist = Vector3.Distance(transform.position, Player.transform.position);
 
             // Within 15 units of the owner the heading is blended toward pointing away from it; at
@@ -59,7 +57,7 @@ public class Boss3WhirlpoolProj : MonoBehaviour
                 seekVelocity = Vector3.Lerp(transform.position - Player.transform.position, seekVelocity, (playerDist) / 15);
             }
 
-            seekVelocity = (moveVec + seekVelocity).normalized * MoveSpeed;
+            seekVelocity = seekVelocity.normalized * MoveSpeed;
         }
 
         // Velocity is eased toward the seek velocity, so turns are smooth rather than instant.

@@ -43,14 +43,11 @@ public class CreditsScreen : MonoBehaviour {
         // Steps run to the longer list; a missing or null entry hides that graphic for the step.
         var max = Mathf.Max(Cards.Count, Images.Count);
         for (int i = 0; i < max; i++) {
-            string card = null;
-            Sprite image = null;
             // Counts the fades still running; each fade's callback decrements it.
             int running = 0;
             Coroutine cardco = null, imageco = null;
             if (i < Cards.Count && Cards[i] != null) {
-                card = Cards[i];
-                TitleCard.text = card.Replace("\\n", "\n");
+                TitleCard.text = Cards[i].Replace("\\n", "\n");
                 TitleCard.enabled = true;
                 running++;
                 cardco = StartCoroutine(FadeGraphic(TitleCard, 1f, 3, () => running--));
@@ -58,8 +55,7 @@ public class CreditsScreen : MonoBehaviour {
                 TitleCard.enabled = false;
             }
             if (i < Images.Count && Images[i] != null) {
-                image = Images[i];
-                TitleImage.sprite = image;
+                TitleImage.sprite = Images[i];
                 TitleImage.enabled = true;
                 running++;
                 imageco = StartCoroutine(FadeGraphic(TitleImage, 1f, 3, () => running--));

@@ -30,11 +30,9 @@ public class HealthbarUI : MonoBehaviour
             {
                 ActualImage.color = Color.red;
 
-                // Both names refer to the same component.
-                ImmortalUntilDamagedByType im = Target.GetComponent<ImmortalUntilDamagedByType>(),
-                    imcache = im;
+                ImmortalUntilDamagedByType im = Target.GetComponent<ImmortalUntilDamagedByType>();
                 // While immune, the bar takes the shield color from DamageFlash if one is present.
-                if (im && imcache.IsImmortal)
+                if (im && im.IsImmortal)
                 {
                     DamageFlash dmgFlash = Target.GetComponent<DamageFlash>();
                     if (dmgFlash)

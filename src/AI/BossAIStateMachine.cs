@@ -160,7 +160,7 @@ namespace AI
 		public void Reset()
 		{
 			// Clearing the current state first lets its Exit run before the list is emptied.
-			SetState((BossAIState) null);
+			SetState(null);
 			_states.Clear();
 		}
 

@@ -72,7 +72,7 @@ public class DialogueManager : MonoBehaviour
             if (!EventSystem.current)
             {
                 var go = new GameObject("EventSystem");
-                var es = go.AddComponent<EventSystem>();
+                go.AddComponent<EventSystem>();
                 go.AddComponent<StandaloneInputModule>();
             }
 

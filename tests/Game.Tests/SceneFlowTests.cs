@@ -217,7 +217,7 @@ namespace Game.Tests
             var cam = Object.FindObjectOfType<AutoCamera>();
             Play.Levels.Walls(Vector2.zero, new Vector2(20, 10));
             var prefab = Resources.Load<GameObject>(Play.Levels.PlayerPrefab);
-            var a = Object.Instantiate(prefab, new Vector3(-6, 0, 0), Quaternion.identity);
+            Object.Instantiate(prefab, new Vector3(-6, 0, 0), Quaternion.identity);
             var b = Object.Instantiate(prefab, new Vector3(8, 2, 0), Quaternion.identity);
             Object.Instantiate(prefab, new Vector3(0, -5, 0), Quaternion.identity).transform.Find("Sprite").gameObject.AddComponent<IgnoreCameraTrack>();
             Step(120);

@@ -427,8 +427,6 @@ namespace AI.Boss1
                 return Vector2.zero;
             }
 
-            Vector2 target = Vector2.zero;
-
             var closestPoint = PositionForMove;
 
             // An attack chosen from any distance (infinite IdealDistance) fires where the boss stands.
@@ -453,9 +451,7 @@ namespace AI.Boss1
 
             delta = targetPosition - closestPoint;
 
-            target = Vector3.ClampMagnitude(delta * SpeedMultiplier, 1);
-
-            return target;
+            return Vector3.ClampMagnitude(delta * SpeedMultiplier, 1);
         }
     }
 }

@@ -391,7 +391,6 @@ namespace AI.Boss3
             {
                 return Vector2.zero;
             }
-            Vector2 ret = Vector2.zero;
             Vector3 curr = PositionForMove;
 
             if (_playerCount <= 0 || float.IsInfinity(DesiredDistance)) // any distance will do: stay put, no NaN
@@ -410,9 +409,7 @@ namespace AI.Boss3
             
             delta = desired - curr;
             // The result never exceeds length 1.
-            ret = Vector3.ClampMagnitude(delta * SpeedMultiplier, 1f);
-            
-            return ret;
+            return Vector3.ClampMagnitude(delta * SpeedMultiplier, 1f);
         }
     }
     /// <summary>

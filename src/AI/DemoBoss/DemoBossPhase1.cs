@@ -105,7 +105,6 @@ namespace AI.DemoBoss
 
         public override Vector2 GetMoveVector()
         {
-            Vector2 result = Vector2.zero;
             Vector3 pos = this.transform.position;
             if (_playerCount <= 0f)
             {
@@ -125,8 +124,7 @@ namespace AI.DemoBoss
             }
             delta = target - pos;
             // Clamped to length 1 so it acts like full stick input.
-            result = Vector3.ClampMagnitude(delta, 1f);
-            return result;
+            return Vector3.ClampMagnitude(delta, 1f);
         }
     }
 }

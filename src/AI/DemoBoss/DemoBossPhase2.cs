@@ -97,7 +97,6 @@ namespace AI.DemoBoss
 
         public override Vector2 GetMoveVector()
         {
-            Vector2 result = Vector2.zero;
             Vector3 pos = this.transform.position;
             if (_playerCount <= 0f)
             {
@@ -115,8 +114,7 @@ namespace AI.DemoBoss
             }
             delta = target - pos;
             // Clamped to length 1, matching full stick input.
-            result = Vector3.ClampMagnitude(delta, 1f);
-            return result;
+            return Vector3.ClampMagnitude(delta, 1f);
         }
     }
 }

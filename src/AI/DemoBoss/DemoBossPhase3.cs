@@ -91,7 +91,6 @@ namespace AI.DemoBoss
 
         public override Vector2 GetMoveVector()
         {
-            Vector2 result = Vector2.zero;
             Vector3 pos = this.transform.position;
             if (_playerCount <= 0f)
             {
@@ -109,8 +108,7 @@ namespace AI.DemoBoss
                 target += Quaternion.AngleAxis(90f, Vector3.forward) * directionAwayFromPlayers / 8f;
             }
             delta = target - pos;
-            result = Vector3.ClampMagnitude(delta, 1f);
-            return result;
+            return Vector3.ClampMagnitude(delta, 1f);
         }
     }
 }

@@ -244,7 +244,7 @@ namespace Attacks.Boss0
                 // Damage × deltaTime makes Damage a per-second rate: 10 at a 0.02 step gives 0.2
                 // per step. The ray runs from the beam start along the full beam vector. The shake
                 // is stronger when ApplyDamage returns true.
-                if (ApplyDamage((Vector2)Laser.GetPosition(0), (Vector2)(Laser.GetPosition(1) - Laser.GetPosition(0)), Damage * Time.deltaTime, true, DamageType.Water))
+                if (ApplyDamage(Laser.GetPosition(0), Laser.GetPosition(1) - Laser.GetPosition(0), Damage * Time.deltaTime, true, DamageType.Water))
                 {
                     ScreenShake.AddScreenShake(2f, 0.3f, 2f);
                 }

@@ -123,14 +123,13 @@ namespace Attacks.Boss1
                 
                 for (int i = 0; i < projectiles; i++)
                 {
-                    float value = (float) i;
                     // Even spacing: with 32 projectiles, shot i points i × 11.25 degrees from the
                     // attacker's right. A count of zero spawns nothing.
-                    float deg = value / projectilesF*360f;                
+                    float deg = i / projectilesF*360f;                
                     
                     var obj = GameObject.Instantiate(fireProjectile);
                     var proj = obj.GetComponent<Projectile>();
-                    proj.transform.position = ((Component) Attacker).transform.position;
+                    proj.transform.position = Attacker.transform.position;
                     proj.transform.localScale *= 2f;
                     proj.transform.rotation = Quaternion.AngleAxis(deg, Vector3.forward);
                     

@@ -93,7 +93,7 @@ namespace Attacks.Boss1
                     ParticleSystem.EmitParams ep = new ParticleSystem.EmitParams();
                     ep.position = Assignment.TrailblazerOrigin.position;
                     ep.rotation3D = new Vector3(0, 0, Random.Range(-15, 15));
-                    ep.velocity = (Vector3)(Vector2.up + Random.insideUnitCircle).normalized * Random.Range(1, 3);
+                    ep.velocity = (Vector2.up + Random.insideUnitCircle).normalized * Random.Range(1, 3);
                     ep.startSize = Random.Range(1, 3);
                     ep.startLifetime = Random.Range(0.5f, 1);
                     Assignment.FlameRingParticleSystem.Emit(ep, 1);

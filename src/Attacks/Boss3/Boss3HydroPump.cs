@@ -82,16 +82,11 @@ namespace Attacks.Boss3
         {
             get
             {
-                ParticleSystem part;
-                if(_emitPart)
+                if(!_emitPart)
                 {
-                    part = _emitPart;
+                    _emitPart = Assignment.LaserOrigin.GetComponent<ParticleSystem>();
                 }
-                else
-                {
-                    part = _emitPart = Assignment.LaserOrigin.GetComponent<ParticleSystem>();
-                }
-                return part;
+                return _emitPart;
             }
         }
 

@@ -45,8 +45,6 @@ namespace Attacks.Player
         {
             Player.Anim.OverrideSpeed(1000000);
 
-            var dir = Player.AimVector;
-
             var projPrefab = Resources.Load<GameObject>(FireProjectile);
             var projInst = UnityEngine.Object.Instantiate(projPrefab);
             Projectile projectile = projInst.GetComponent<Projectile>();
