@@ -120,7 +120,7 @@ namespace AI.Boss1
         /// <summary>
         /// Weighted random choice among attacks whose own cooldown has passed and whose check
         /// passes, gated by stun and the global NextAttack. Example: weights 12, 12 and 8 give a
-        /// total of 32. For r = 20, the first is skipped (12 is not above 20) and the second is
+        /// total of 32. For roll = 20, the first is skipped (12 is not above 20) and the second is
         /// picked (24 &gt; 20). With no eligible attacks the total is 0 and null is returned. A
         /// zero-weight attack is never picked.
         /// </summary>
@@ -143,15 +143,15 @@ namespace AI.Boss1
                     total += atk.Weight;
                 }
 
-                float r = UnityEngine.Random.Range(0, total);
-                float cW = 0;
+                float roll = UnityEngine.Random.Range(0, total);
+                float cumulativeWeight = 0;
                 foreach (var atk in TempAtk)
                 {
-                    if (cW + atk.Weight > r)
+                    if (cumulativeWeight + atk.Weight > roll)
                     {
                         return atk;
                     }
-                    cW += atk.Weight;
+                    cumulativeWeight += atk.Weight;
                 }
             }
             return null;
@@ -301,8 +301,8 @@ namespace AI.Boss1
                     // than from the pivot.
                     var closestPoint = Player.Anim.Anim.GetComponent<Renderer>().bounds.ClosestPoint(_playerCenter);
                     PositionForMove = closestPoint;
-                    var distance = (closestPoint - _playerCenter).sqrMagnitude;
-                    var target = Mathf.Abs(distance - DesiredDistance * DesiredDistance);
+                    var sqrDistance = (closestPoint - _playerCenter).sqrMagnitude;
+                    var distanceError = Mathf.Abs(sqrDistance - DesiredDistance * DesiredDistance);
 
                     if (_targetAttack.DistanceComparison == Conditions.ConditionOp.Count)
                     {
@@ -310,7 +310,7 @@ namespace AI.Boss1
                         // the target is lost, so it does not flip each frame.
                         if (_tgOp == Conditions.ConditionOp.Count)
                         {
-                            if (distance <= DesiredDistance * DesiredDistance)
+                            if (sqrDistance <= DesiredDistance * DesiredDistance)
                             {
                                 _tgOp = Conditions.ConditionOp.GreaterEqual;
                             }
@@ -331,18 +331,18 @@ namespace AI.Boss1
                         case Conditions.ConditionOp.Equal:
                             // Each rule also fires once the boss has nearly stopped moving, so an
                             // unreachable distance cannot hold the attack back forever.
-                            condition = target <= acceptableError * acceptableError || GetMoveVector().magnitude < 0.1f;
+                            condition = distanceError <= acceptableError * acceptableError || GetMoveVector().magnitude < 0.1f;
                             break;
                         case Conditions.ConditionOp.NotEqual:
-                            condition = target >= acceptableError * acceptableError || GetMoveVector().magnitude < 0.1f;
+                            condition = distanceError >= acceptableError * acceptableError || GetMoveVector().magnitude < 0.1f;
                             break;
                         case Conditions.ConditionOp.Less:
                         case Conditions.ConditionOp.LessEqual:
-                            condition = distance <= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < 0.1f;
+                            condition = sqrDistance <= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < 0.1f;
                             break;
                         case Conditions.ConditionOp.Greater:
                         case Conditions.ConditionOp.GreaterEqual:
-                            condition = distance >= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < 0.1f;
+                            condition = sqrDistance >= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < 0.1f;
                             break;
                     }
 

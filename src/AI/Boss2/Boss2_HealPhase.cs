@@ -18,7 +18,7 @@ namespace AI.Boss2
         /// are not seen.
         /// </summary>
         private static Collider2D[] _colliders = new Collider2D[16];
-        private float _lastHeal;
+        private float _nextHealTime;
 
         public float HealAmount =>
             GlobalConfig.GetConfiguredOverride(5f, "Boss2.Minions.Fuzzy_Heal.HealAmount");
@@ -43,7 +43,7 @@ namespace AI.Boss2
         {
             Assignment.HealParticles.Play();
             // The first heal comes a full HealDelay after entering, not right away.
-            _lastHeal = Time.timeSinceLevelLoad + HealDelay;
+            _nextHealTime = Time.timeSinceLevelLoad + HealDelay;
         }
 
         public override void Update()
@@ -70,7 +70,7 @@ namespace AI.Boss2
 
         public override void FixedUpdate()
         {
-            if (Target && _lastHeal < Time.timeSinceLevelLoad)
+            if (Target && _nextHealTime < Time.timeSinceLevelLoad)
             {
                 if (Target.Health.CurrentHealth < Target.Health.BaseHealth)
                 {
@@ -87,7 +87,7 @@ namespace AI.Boss2
 
                 // The timer restarts even when no heal was applied. A boss at full health still
                 // waits a full delay after being hurt.
-                _lastHeal = Time.timeSinceLevelLoad + HealDelay;
+                _nextHealTime = Time.timeSinceLevelLoad + HealDelay;
             }
         }
 
@@ -114,11 +114,11 @@ namespace AI.Boss2
 
             Vector2 towards = (Target.transform.position - transform.position).normalized;
             // speed follows (sin(t * frequency) + 1) / 2 - offset, clamped at 0 from below
-            float t = BaseSpeed * Mathf.Max(((Mathf.Sin((Time.timeSinceLevelLoad * MoveWaveFrequency))) + 1f) / 2f - MoveWaveOffset, 0f);
+            float mag = BaseSpeed * Mathf.Max(((Mathf.Sin((Time.timeSinceLevelLoad * MoveWaveFrequency))) + 1f) / 2f - MoveWaveOffset, 0f);
 
             // With offset 0, the factor swings between 0 and 1. It is 1 when sin is 1 and 0 when
             // sin is -1, so speed pulses once every 2π seconds.
-            return t * towards;
+            return mag * towards;
         }
     }
 }

@@ -268,20 +268,20 @@ namespace AI.Boss3
                     _playerCenter = _targetAttack.TargetPosition == null
                         ? Target.transform.position
                         : _targetAttack.TargetPosition();
-                    float minFloat = .01f;
+                    float acceptableError = .01f;
                     // -> CLOSEST POINT ON BOSS -> CENTER DIST
                     Vector3 bossPos = Player.Anim.Anim.GetComponent<Renderer>().bounds.ClosestPoint(_playerCenter);
                     PositionForMove = bossPos;
                     // This is a squared distance.
-                    float distFromCenter = (bossPos - _playerCenter).sqrMagnitude;
+                    float sqrDistFromCenter = (bossPos - _playerCenter).sqrMagnitude;
     
-                    float diff = Mathf.Abs(distFromCenter - DesiredDistance * DesiredDistance);
+                    float distanceError = Mathf.Abs(sqrDistFromCenter - DesiredDistance * DesiredDistance);
                     // With Count as the comparison, the direction is chosen on the first approach
                     // frame and kept until the attack fires or the selection resets.
                     if (_targetAttack.DistanceComparison == Conditions.ConditionOp.Count)
                     {
                         if (_tgOp == Conditions.ConditionOp.Count)
-                            _tgOp = distFromCenter <= DesiredDistance * DesiredDistance ?
+                            _tgOp = sqrDistFromCenter <= DesiredDistance * DesiredDistance ?
                                 Conditions.ConditionOp.GreaterEqual :
                                 Conditions.ConditionOp.LessEqual;
                     }
@@ -290,28 +290,28 @@ namespace AI.Boss3
                         _tgOp = _targetAttack.DistanceComparison;
                     }
 
-                    bool atk = false;
+                    bool condition = false;
                     switch (_tgOp)
                     {
                         case Conditions.ConditionOp.Equal:
                             // Each case also fires when the move vector drops below .1, so a boss
                             // that cannot get any closer still attacks.
-                            atk = diff <= minFloat * minFloat || GetMoveVector().magnitude < .1f;
+                            condition = distanceError <= acceptableError * acceptableError || GetMoveVector().magnitude < .1f;
                             break;
                         case Conditions.ConditionOp.NotEqual:
-                            atk = diff >= minFloat * minFloat || GetMoveVector().magnitude < .1f;
+                            condition = distanceError >= acceptableError * acceptableError || GetMoveVector().magnitude < .1f;
                             break;
                         case Conditions.ConditionOp.Less:
                         case Conditions.ConditionOp.LessEqual:
-                            atk = distFromCenter <= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < .1f;
+                            condition = sqrDistFromCenter <= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < .1f;
                             break;
                         case Conditions.ConditionOp.Greater:
                         case Conditions.ConditionOp.GreaterEqual:
-                            atk = distFromCenter >= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < .1f;
+                            condition = sqrDistFromCenter >= DesiredDistance * DesiredDistance || GetMoveVector().magnitude < .1f;
                             break;
                     }
 
-                    if (atk)
+                    if (condition)
                     {
                         
                         Attack(_targetAttack);
@@ -397,14 +397,14 @@ namespace AI.Boss3
             {
                 return Vector2.zero;
             }
-            Vector3 diff = (curr - _playerCenter).normalized;
-            Vector3 desired = _playerCenter + diff * DesiredDistance;
+            Vector3 direction = (curr - _playerCenter).normalized;
+            Vector3 desired = _playerCenter + direction * DesiredDistance;
             Vector3 delta = desired - curr;
             // When idle and within 1 unit of that point, the goal is shifted sideways by 1/8 of
             // the direction, rotated 90° about z, so the boss circles instead of stopping.
             if (_targetAttack == null && delta.sqrMagnitude < 1f && delta.sqrMagnitude >= 0f)
             {
-                desired += Quaternion.AngleAxis(90f, Vector3.forward) * diff / 8f;
+                desired += Quaternion.AngleAxis(90f, Vector3.forward) * direction / 8f;
             }
             
             delta = desired - curr;

@@ -33,15 +33,15 @@ namespace AI.Boss3
             // Holds off the first attack for one interval after entering, here 2 seconds.
             NextAttack = Time.timeSinceLevelLoad + AttackInterval;
 
-            Boss3BaseState.AttackWrapper hydro = new Boss3BaseState.AttackWrapper();
-            hydro.Index = (int)Boss3AttackAssignment.AttackIndex.RootSlam;
+            Boss3BaseState.AttackWrapper rootSlam = new Boss3BaseState.AttackWrapper();
+            rootSlam.Index = (int)Boss3AttackAssignment.AttackIndex.RootSlam;
             // Infinity with a Less comparison means any distance qualifies, so range never rules
             // these attacks out.
-            hydro.IdealDistance = Mathf.Infinity;
-            hydro.Weight = 12;
-            hydro.Cooldown = 4f;
-            hydro.DistanceComparison = ConditionOp.Less;
-            PotentialAtk.Add(hydro);
+            rootSlam.IdealDistance = Mathf.Infinity;
+            rootSlam.Weight = 12;
+            rootSlam.Cooldown = 4f;
+            rootSlam.DistanceComparison = ConditionOp.Less;
+            PotentialAtk.Add(rootSlam);
 
             Boss3BaseState.AttackWrapper Leech = new Boss3BaseState.AttackWrapper();
             Leech.Index = (int)Boss3AttackAssignment.AttackIndex.Leech;

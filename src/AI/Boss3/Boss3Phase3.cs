@@ -49,10 +49,10 @@ namespace AI.Boss3
                     return;
                 }
                 // find closest edge
-                RaycastHit2D th = Physics2D.Raycast(transform.position, ((Vector2)transform.position).normalized, Mathf.Infinity, LayerMask.GetMask("World"));
-                if (th.collider != null )
+                RaycastHit2D hit = Physics2D.Raycast(transform.position, ((Vector2)transform.position).normalized, Mathf.Infinity, LayerMask.GetMask("World"));
+                if (hit.collider != null )
                 {
-                    ClosestEdgePoint = th.point;
+                    ClosestEdgePoint = hit.point;
                     // Copies y into z, as every edge point here does, presumably for depth sorting
                     // in 2D.
                     ClosestEdgePoint.z = ClosestEdgePoint.y;                    
@@ -64,13 +64,13 @@ namespace AI.Boss3
             
             PotentialAtk.Add(trail);
 
-            Boss3BaseState.AttackWrapper haduoken = new Boss3BaseState.AttackWrapper();
-            haduoken.Index = (int)Boss3AttackAssignment.AttackIndex.Hadouken;
-            haduoken.IdealDistance = 2f;
-            haduoken.Weight = 12;
-            haduoken.Cooldown = 4f;
-            haduoken.DistanceComparison = ConditionOp.LessEqual;
-            haduoken.OnSelect = delegate
+            Boss3BaseState.AttackWrapper hadouken = new Boss3BaseState.AttackWrapper();
+            hadouken.Index = (int)Boss3AttackAssignment.AttackIndex.Hadouken;
+            hadouken.IdealDistance = 2f;
+            hadouken.Weight = 12;
+            hadouken.Cooldown = 4f;
+            hadouken.DistanceComparison = ConditionOp.LessEqual;
+            hadouken.OnSelect = delegate
             {
                 if (!Target)
                 {
@@ -78,25 +78,25 @@ namespace AI.Boss3
                 }
                 // Casts from the target outward along its position vector, then casts the opposite
                 // way below.
-                RaycastHit2D th = Physics2D.Raycast(Target.transform.position, ((Vector2)Target.transform.position).normalized, Mathf.Infinity, LayerMask.GetMask("World"));
-                if (th.collider != null )
+                RaycastHit2D hit = Physics2D.Raycast(Target.transform.position, ((Vector2)Target.transform.position).normalized, Mathf.Infinity, LayerMask.GetMask("World"));
+                if (hit.collider != null )
                 {
-                    ClosestEdgePoint = th.point;
+                    ClosestEdgePoint = hit.point;
                     ClosestEdgePoint.z = ClosestEdgePoint.y;
                 }
 
-                th = Physics2D.Raycast(Target.transform.position, (-(Vector2)Target.transform.position).normalized, Mathf.Infinity, LayerMask.GetMask("World"));
+                hit = Physics2D.Raycast(Target.transform.position, (-(Vector2)Target.transform.position).normalized, Mathf.Infinity, LayerMask.GetMask("World"));
                 // Keeps the second hit only if it is nearer the boss than the first, so the boss
                 // goes to whichever edge is closer.
-                if (th.collider != null  && Vector2.Distance(transform.position, th.point) < Vector2.Distance(transform.position, ClosestEdgePoint))
+                if (hit.collider != null  && Vector2.Distance(transform.position, hit.point) < Vector2.Distance(transform.position, ClosestEdgePoint))
                 {
-                    ClosestEdgePoint = th.point;
+                    ClosestEdgePoint = hit.point;
                     ClosestEdgePoint.z = ClosestEdgePoint.y;
                 }
                 
             };
-            haduoken.TargetPosition = () => ClosestEdgePoint;
-            PotentialAtk.Add(haduoken);
+            hadouken.TargetPosition = () => ClosestEdgePoint;
+            PotentialAtk.Add(hadouken);
 
             Boss3BaseState.AttackWrapper slam = new Boss3BaseState.AttackWrapper();
             slam.Index = (int)Boss3AttackAssignment.AttackIndex.MeteorSlam;

@@ -31,15 +31,15 @@ namespace AI.Boss3
             PotentialAtk.Clear();
             NextAttack = Time.timeSinceLevelLoad + AttackInterval;
 
-            Boss3BaseState.AttackWrapper eg = new Boss3BaseState.AttackWrapper();
-            eg.Index = (int)Boss3AttackAssignment.AttackIndex.Slap;
-            eg.IdealDistance = Mathf.Infinity;
-            eg.Weight = 12;
-            eg.Cooldown = 4f;
-            eg.DistanceComparison = ConditionOp.Less;
+            Boss3BaseState.AttackWrapper slap = new Boss3BaseState.AttackWrapper();
+            slap.Index = (int)Boss3AttackAssignment.AttackIndex.Slap;
+            slap.IdealDistance = Mathf.Infinity;
+            slap.Weight = 12;
+            slap.Cooldown = 4f;
+            slap.DistanceComparison = ConditionOp.Less;
             // Usable only while a living enemy is within 10 units. It compares squared lengths, 10
             // squared being 100, to avoid a square root.
-            eg.CheckFunc = () =>
+            slap.CheckFunc = () =>
             {
                 float distance = 10f;
                 foreach (var enemy in PlayerManager.GetEnemiesOf(Player.Team))
@@ -58,7 +58,7 @@ namespace AI.Boss3
                 }
                 return false;
             };
-            PotentialAtk.Add(eg);
+            PotentialAtk.Add(slap);
         }
 
     }

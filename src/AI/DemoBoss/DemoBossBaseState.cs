@@ -88,15 +88,15 @@ namespace AI.DemoBoss
                     }
                 }
 
-                float weight = 0f;
+                float totalWeight = 0f;
                 foreach (var atk in TempAtk)
                 {
-                    weight += atk.Weight;
+                    totalWeight += atk.Weight;
                 }
 
                 // Example: weights 12, 10 and 100 sum to 122; a draw of 15 skips punch (12 >= 15
                 // is false) and picks drill (22 > 15).
-                float random = Random.Range(0f, weight);
+                float random = Random.Range(0f, totalWeight);
                 float sum = 0f;
                 foreach (var atk in TempAtk)
                 {

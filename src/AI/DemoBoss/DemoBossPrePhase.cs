@@ -13,16 +13,16 @@ namespace AI.DemoBoss
 		private float _nextPositionSearch;
 		[SerializeField] private bool _hasTransitioned;
 
-		private Vector3 _playerCenter = Vector3.zero;
+		private Vector3 _wanderTarget = Vector3.zero;
 		private Vector2 move = Vector2.zero;
 
-		void CalcPlayerCenter()
+		void UpdateWanderTarget()
 		{
 			// Picks a new wander target at most every 3 seconds, anywhere within 20 units of the
 			// boss's current position.
 			if (Time.timeSinceLevelLoad > _nextPositionSearch)
 			{
-				_playerCenter = transform.position + (Vector3) UnityEngine.Random.insideUnitCircle * 20;
+				_wanderTarget = transform.position + (Vector3) UnityEngine.Random.insideUnitCircle * 20;
 				_nextPositionSearch = Time.timeSinceLevelLoad + 3;
 			}
 		}
@@ -96,7 +96,7 @@ namespace AI.DemoBoss
 
 		public override void Update()
 		{
-			CalcPlayerCenter();
+			UpdateWanderTarget();
 			TryAttack();
 
 			if (ShouldTransition)
@@ -114,11 +114,10 @@ namespace AI.DemoBoss
 		{
 
             Vector3 currentPos = transform.position;
-            Vector3 playerCenter = _playerCenter;
-            Vector3 surrounding = playerCenter - currentPos;
+            Vector3 toTarget = _wanderTarget - currentPos;
             // Smoothly steers toward the target with at most unit speed; lerp at 3 per second
             // avoids sudden direction flips.
-            move = Vector2.Lerp(move, Vector3.ClampMagnitude(surrounding, 1), Time.deltaTime * 3);
+            move = Vector2.Lerp(move, Vector3.ClampMagnitude(toTarget, 1), Time.deltaTime * 3);
             
 			return move;
 		}
