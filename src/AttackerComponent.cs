@@ -142,7 +142,7 @@ public class AttackerComponent : MonoBehaviour
 	/// DamageType.Count means no enchantment; the sprite's original colour is saved only when none
 	/// is active, so stacked enchants still restore the first colour.
 	/// </summary>
-	public void Enchant(DamageType target)
+	public void Enchant(DamageType damageType)
 	{
 		SpriteRenderer renderer = Player.Anim.Anim.GetComponent<SpriteRenderer>();
 		if (renderer)
@@ -152,7 +152,7 @@ public class AttackerComponent : MonoBehaviour
 				_oldColor = renderer.color;
 			}
 
-			switch (target)
+			switch (damageType)
 			{
 				case DamageType.Fire:
 					renderer.color = Color.red;
@@ -165,7 +165,7 @@ public class AttackerComponent : MonoBehaviour
 					break;
 			}
 		}
-		_override = target;
+		_override = damageType;
 	}
 
 	public DamageType PeekOverridenDamageType(DamageType baseDamageType)

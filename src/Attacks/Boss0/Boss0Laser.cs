@@ -26,7 +26,7 @@ namespace Attacks.Boss0
         [SerializeField]
         private float _Damage = 10f;
         //Fraction of the windup after which the target position is locked in
-        public float PercentageOfFindupForTargetPick = 0.8f;
+        public float PercentageOfWindupForTargetPick = 0.8f;
         /// <summary>
         /// With the defaults, the aim locks at 0.8 × 2 = 1.6s and the beam fires at 2s.
         /// </summary>
@@ -87,9 +87,9 @@ namespace Attacks.Boss0
         {
             //Because we're in 2d, both points get the nearer of the two depths
             //so the beam is drawn in front of both objects
-            float maxZ = Mathf.Min(start.z, end.z);
-            start.z = maxZ;
-            end.z = maxZ;
+            float nearerZ = Mathf.Min(start.z, end.z);
+            start.z = nearerZ;
+            end.z = nearerZ;
 
             Laser.positionCount = 2;
             Laser.SetPosition(0, start);
@@ -154,7 +154,7 @@ namespace Attacks.Boss0
                 // the body. If the pick step returns early, tarPos stays at the world origin and
                 // the beam aims there.
                 tarPos = coll.bounds.center;
-            }, PercentageOfFindupForTargetPick * WindupTime);
+            }, PercentageOfWindupForTargetPick * WindupTime);
 
             //Delay the attack for a certain amout of time
             Attacker.RunDelayed(() =>

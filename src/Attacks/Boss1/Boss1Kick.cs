@@ -73,7 +73,7 @@ namespace Attacks.Boss1
         /// <summary>
         /// Level time before which the punch sound may not replay; limits it to once every 0.15 s.
         /// </summary>
-        float _lastSound = 0f;
+        float _nextSoundTime = 0f;
 
         public override void FixedUpdate()
         {
@@ -81,12 +81,12 @@ namespace Attacks.Boss1
             
             if (Kicking)
             {
-                if (_lastSound < Time.timeSinceLevelLoad)
+                if (_nextSoundTime < Time.timeSinceLevelLoad)
                 {
                     SoundManager.PlaySpatialSound(transform.position,
                         "Sounds/Bosses/Boss1/Boss1_Punch", null,
                         MixerGroups.Master.Diagetic.Enemies.Mixer, 0.6f);
-                    _lastSound = Time.timeSinceLevelLoad + 0.15f;
+                    _nextSoundTime = Time.timeSinceLevelLoad + 0.15f;
                 }
                 // Called every tick of the window with the full Damage and the false flag; Ring
                 // passes true with per-second scaling instead.

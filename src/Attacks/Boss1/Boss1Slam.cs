@@ -80,7 +80,7 @@ namespace Attacks.Boss1
         /// <summary>
         /// Level time before which the slam sound may not replay; limits it to once every 0.15 s.
         /// </summary>
-        float _lastSound = 0f;
+        float _nextSoundTime = 0f;
 
         public override void FixedUpdate()
         {
@@ -88,12 +88,12 @@ namespace Attacks.Boss1
             
             if (Kicking)
             {
-                if (_lastSound < Time.timeSinceLevelLoad)
+                if (_nextSoundTime < Time.timeSinceLevelLoad)
                 {
                     SoundManager.PlaySpatialSound(transform.position,
                         "Sounds/Bosses/Boss1/Boss1_Slam", null,
                         MixerGroups.Master.Diagetic.Enemies.Mixer, 0.6f);
-                    _lastSound = Time.timeSinceLevelLoad + 0.15f;
+                    _nextSoundTime = Time.timeSinceLevelLoad + 0.15f;
                 }
                 ApplyDamage(TargetCollider, Damage, false, DamageType.Fire);
             }

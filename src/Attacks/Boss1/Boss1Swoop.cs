@@ -51,9 +51,9 @@ namespace Attacks.Boss1
             base.SetupAttack();
 
             // Sets the sprite's x scale positive for the swoop, whatever its facing was before.
-            var reverse = Player.Anim.Anim.transform.localScale;
-            if (reverse.x < 0) reverse.x = -reverse.x;
-            Player.Anim.Anim.transform.localScale = reverse;
+            var scale = Player.Anim.Anim.transform.localScale;
+            if (scale.x < 0) scale.x = -scale.x;
+            Player.Anim.Anim.transform.localScale = scale;
 
             // Clearing the list makes the next Origins read refill all four corners.
             _origins = null;
@@ -93,16 +93,16 @@ namespace Attacks.Boss1
             }
         }
 
-        private float _lastSound = 0;
+        private float _nextSoundTime = 0;
         public override void FixedUpdate()
         {
             if (Swooping)
             {
                 // Plays the lunge sound at most once every 0.15 s while swooping.
-                if (_lastSound < Time.timeSinceLevelLoad)
+                if (_nextSoundTime < Time.timeSinceLevelLoad)
                 {
                     SoundManager.PlaySpatialSound(transform.position, "Sounds/Bosses/Boss1/Boss1_Lunge", null, MixerGroups.Master.Diagetic.Enemies.Mixer, 0.6f);
-                    _lastSound = Time.timeSinceLevelLoad + 0.15f;
+                    _nextSoundTime = Time.timeSinceLevelLoad + 0.15f;
                 }
 
                 // Can hit on every physics step of a pass, and hitHistory is cleared per pass.
@@ -152,7 +152,7 @@ namespace Attacks.Boss1
             }, WindupTime - 0.5f);
         }
 
-        private void StartFire(int number = 0)
+        private void StartFire(int passesLeft = 0)
         {
             // Lets each pass hit the same target again.
             hitHistory.Clear();
@@ -172,7 +172,7 @@ namespace Attacks.Boss1
 
             // Only the final pass ends Swooping early. Earlier passes keep it true and chain to
             // the next one after KickTime.
-            if (number <= 1)
+            if (passesLeft <= 1)
             {
                 //Shorter of the two is first, so if either is zero, no damage is applied
                 RunDelayed(() => {
@@ -193,7 +193,7 @@ namespace Attacks.Boss1
             else
             {
                 RunDelayed(() => {
-                    StartFire(number - 1);
+                    StartFire(passesLeft - 1);
                 }, KickTime);
             }
 

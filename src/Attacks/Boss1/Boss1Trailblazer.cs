@@ -115,8 +115,8 @@ namespace Attacks.Boss1
                     filter.useTriggers = false;
                     filter.SetLayerMask(LayerMask.GetMask("World"));
 
-                    int hit = TargetCollider.OverlapCollider(filter, worldHits);
-                    if (hit > 0)
+                    int worldHitCount = TargetCollider.OverlapCollider(filter, worldHits);
+                    if (worldHitCount > 0)
                     {
                         StartRecover();
                     }

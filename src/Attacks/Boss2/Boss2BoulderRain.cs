@@ -38,15 +38,15 @@ namespace Attacks.Boss2
                     // Steps across the bounds by SpawnDistance, which must be positive for the
                     // loop to end. For example, a width of 20 with steps of 2 gives 10 columns; at
                     // 15% that is about 1.5 boulders per wave.
-                    float minPos = Assignment.BoulderSpawnBounds.min.x;
+                    float spawnX = Assignment.BoulderSpawnBounds.min.x;
 
-                    while (minPos < Assignment.BoulderSpawnBounds.max.x)
+                    while (spawnX < Assignment.BoulderSpawnBounds.max.x)
                     {
                         if (Random.Range(0f, 100f) < Configuration.GlobalConfig.GetConfiguredOverride(15f, "Boss2.Attacks.BoulderRain.SpawnChance"))
                         {
                             GameObject projectileObject = Instantiate(Assignment.BoulderProjectile);
                             // Every boulder starts at the vertical centre of the bounds.
-                            projectileObject.transform.position = new Vector3(minPos, Assignment.BoulderSpawnBounds.center.y, 0);
+                            projectileObject.transform.position = new Vector3(spawnX, Assignment.BoulderSpawnBounds.center.y, 0);
                             projectileObject.transform.up = Vector2.right;
                             // The second assignment sets the final rotation, so transform.right
                             // ends up pointing down.
@@ -73,7 +73,7 @@ namespace Attacks.Boss2
                             p.Setup(Attacker, Configuration.GlobalConfig.GetConfiguredOverride(30f, "Boss2.Attacks.BoulderRain.ProjectileSpeed"), Damage, DamageType.Holy, true, "Sounds/Bosses/Boss2/Boss2_BoulderRain_1");
                         }
 
-                        minPos += Configuration.GlobalConfig.GetConfiguredOverride(2f, "Boss2.Attacks.BoulderRain.SpawnDistance");
+                        spawnX += Configuration.GlobalConfig.GetConfiguredOverride(2f, "Boss2.Attacks.BoulderRain.SpawnDistance");
                     }
 
                     // The next wave comes SpawnRate seconds later, 0.4 s by default.

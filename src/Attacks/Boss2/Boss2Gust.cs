@@ -98,8 +98,8 @@ namespace Attacks.Boss2
                     // spawns on average.
                     if (Boss2AttackAssignment.CanSpawnMinions && Random.Range(0f, 100f) < Configuration.GlobalConfig.GetConfiguredOverride(20f, "Boss2.Attacks.Gust.MinionSpawnChance"))
                     {
-                        GameObject projectileObject = Instantiate(Assignment.MinionPrefabs.Random());
-                        projectileObject.transform.position = t.transform.position;
+                        GameObject minionObject = Instantiate(Assignment.MinionPrefabs.Random());
+                        minionObject.transform.position = t.transform.position;
                     }
                 }
             }

@@ -130,8 +130,8 @@ namespace Attacks.Boss3
         #region Projectile
         private void SpawnProjectile(Vector3 dir)
         {
-            var proj = Resources.Load<GameObject>(FireProjectile);
-            var obj = Object.Instantiate(proj);
+            var projPrefab = Resources.Load<GameObject>(FireProjectile);
+            var obj = Object.Instantiate(projPrefab);
             var projectile = obj.GetComponent<Projectile>();
             var col = projectile.GetComponentInChildren<CapsuleCollider2D>();
             if (col)

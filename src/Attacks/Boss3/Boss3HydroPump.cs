@@ -179,7 +179,7 @@ namespace Attacks.Boss3
         /// The target's position is sampled at 80% of the windup, e.g. 1.6 s of 2 s, so the beam
         /// aims where the target was just before firing.
         /// </summary>
-        private float PercentageOfFindupForTargetPick = 0.8f;
+        private float PercentageOfWindupForTargetPick = 0.8f;
         [SerializeField]
         private AudioSource LaserSoundPlayer;
         [SerializeField]
@@ -208,7 +208,7 @@ namespace Attacks.Boss3
                 }
                 var col = Target.GetComponentInChildren<Collider2D>();
                 tarPos = col.bounds.center; 
-            }, PercentageOfFindupForTargetPick * WindupTime);
+            }, PercentageOfWindupForTargetPick * WindupTime);
             RunDelayed(() =>
             {
                 StartKick();
