@@ -51,11 +51,11 @@ public class AutoCamera : SingletonBehavior<AutoCamera>
         // origin at minimum zoom.
         Bounds tgBounds = new Bounds();
 
-        foreach (var i in CameraTrackTarget.Targets)
+        foreach (var target in CameraTrackTarget.Targets)
         {
-            UsedThisFrame.Add(i);
+            UsedThisFrame.Add(target);
 
-            foreach (var rend in i.GetComponentsInChildren<Renderer>())
+            foreach (var rend in target.GetComponentsInChildren<Renderer>())
             {
                 // Line renderers and objects marked IgnoreCameraTrack do not widen the view.
                 if (rend is LineRenderer || rend.GetComponentNoAlloc<IgnoreCameraTrack>()) continue;
@@ -74,7 +74,7 @@ public class AutoCamera : SingletonBehavior<AutoCamera>
                 UsedThisFrame.Add(rend);
             }
 
-            foreach (var canvas in i.GetComponentsInChildren<Canvas>())
+            foreach (var canvas in target.GetComponentsInChildren<Canvas>())
             {
                 if (canvas.GetComponentNoAlloc<IgnoreCameraTrack>())
                     continue;
@@ -82,9 +82,9 @@ public class AutoCamera : SingletonBehavior<AutoCamera>
                 // framing.
                 if (canvas.renderMode != RenderMode.WorldSpace)
                     continue;
-                foreach (var j in canvas.GetComponentsInChildren<UnityEngine.UI.Graphic>())
+                foreach (var graphic in canvas.GetComponentsInChildren<UnityEngine.UI.Graphic>())
                 {
-                    j.rectTransform.GetWorldCorners(tempCornerArray);
+                    graphic.rectTransform.GetWorldCorners(tempCornerArray);
 
                     // The min and max of the four corners give an axis-aligned box even when the
                     // rect is rotated.
@@ -103,7 +103,7 @@ public class AutoCamera : SingletonBehavior<AutoCamera>
                         tgBounds.Encapsulate(myBd);
                     }
 
-                    UsedThisFrame.Add(j);
+                    UsedThisFrame.Add(graphic);
                 }
             }
         }

@@ -34,14 +34,14 @@ public class Boss1AttackAssignment : AttackAssignment
         Player.AddAttackPairOnlyLight<Boss1Swoop>();//7
         Player.AddAttackPairOnlyLight<Boss1Firestorm>();//8
 
-        var m = GetComponent<BossInputController>();
+        var inputController = GetComponent<BossInputController>();
         // All phases must be added before SetState is called. The fight always starts in the
         // waiting phase.
-        m.Machine.AddState<AI.Boss1.Boss1Phase0>();
-        m.Machine.AddState<AI.Boss1.Boss1Phase1>();
-        m.Machine.AddState<AI.Boss1.Boss1Phase2>();
-        m.Machine.AddState<AI.Boss1.Boss1Phase3>();
-        m.Machine.SetState<AI.Boss1.Boss1Phase0>();
+        inputController.Machine.AddState<AI.Boss1.Boss1Phase0>();
+        inputController.Machine.AddState<AI.Boss1.Boss1Phase1>();
+        inputController.Machine.AddState<AI.Boss1.Boss1Phase2>();
+        inputController.Machine.AddState<AI.Boss1.Boss1Phase3>();
+        inputController.Machine.SetState<AI.Boss1.Boss1Phase0>();
     }
 
     public AudioSource Music;

@@ -17,28 +17,28 @@ public class Boss3WhirlpoolProj : MonoBehaviour
 
     void FixedUpdate()
     {
-        float bestDist = float.PositiveInfinity;
+        float bestDistSq = float.PositiveInfinity;
         Transform target = null;
         Vector2 seekVelocity = Vector2.zero;
 
-        foreach (var i in PlayerManager.GetEnemiesOf(Player))
+        foreach (var enemy in PlayerManager.GetEnemiesOf(Player))
         {
-            float tgSq = (i.transform.position - transform.position).sqrMagnitude;
+            float tgSq = (enemy.transform.position - transform.position).sqrMagnitude;
 
             // Squared distances avoid a square root; with target null, the first enemy is always
             // taken.
-            if (target == null || tgSq < bestDist)
+            if (target == null || tgSq < bestDistSq)
             {
-                bestDist = tgSq;
-                target = i.transform;
+                bestDistSq = tgSq;
+                target = enemy.transform;
             }
 
-            if (i.Alive && i.Move && tgSq < PullRadius * PullRadius)
+            if (enemy.Alive && enemy.Move && tgSq < PullRadius * PullRadius)
             {
-                Vector2 pullVec = ((Vector2)(transform.position - i.transform.position)).normalized;
+                Vector2 pullVec = ((Vector2)(transform.position - enemy.transform.position)).normalized;
                 // Blocking enemies who can pay endurance (2 per second) feel only BlockMultiplier
                 // (0.2) of the pull.
-                i.Move.AddForce(pullVec * PullStrength * ((i.Blocking && i.TrySpendEndurance(Time.deltaTime * 2)) ? BlockMultiplier : 1));
+                enemy.Move.AddForce(pullVec * PullStrength * ((enemy.Blocking && enemy.TrySpendEndurance(Time.deltaTime * 2)) ? BlockMultiplier : 1));
             }
         }
 

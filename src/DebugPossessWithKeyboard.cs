@@ -26,18 +26,18 @@ public class DebugPossessWithKeyboard : MonoBehaviour
                 if (Spawned)
                 {
                     Destroy(Spawned);
-                    var boss = gameObject.AddComponent<BossInputController>();
-                    boss.ReplaceMachine(HeldMachine);
+                    var aiInput = gameObject.AddComponent<BossInputController>();
+                    aiInput.ReplaceMachine(HeldMachine);
                 }
                 else
                 {
                     // If no AI controller is present, HeldMachine is left unchanged and keyboard
                     // input is still added.
-                    var c = GetComponent<BossInputController>();
-                    if (c)
+                    var aiInput = GetComponent<BossInputController>();
+                    if (aiInput)
                     {
-                        HeldMachine = c.Machine;
-                        Destroy(c);
+                        HeldMachine = aiInput.Machine;
+                        Destroy(aiInput);
                     }
                     
                     Spawned = gameObject.AddComponent<KeyboardInputComponent>();

@@ -41,7 +41,7 @@ public class EndurancebarUI : MonoBehaviour
     [SerializeField] [HideInInspector] bool _hasInit = false;
     [SerializeField] [HideInInspector] private Color _startColor;
 
-    private bool _wasWorking = false;
+    private bool _wasLockedOut = false;
     private int offset;
 
     void LateUpdate()
@@ -54,11 +54,10 @@ public class EndurancebarUI : MonoBehaviour
 
         if (Target)
         {
-            // Working means the endurance recovery lockout is still running.
-            var working = Target.InsufficientRecoverTime > Time.timeSinceLevelLoad;
-            if (_wasWorking != working)
+            var lockedOut = Target.InsufficientRecoverTime > Time.timeSinceLevelLoad;
+            if (_wasLockedOut != lockedOut)
             {
-                _wasWorking = working;
+                _wasLockedOut = lockedOut;
                 // Saves the current blink phase so the flashing always starts on the visible half.
                 offset = Mathf.RoundToInt(Time.timeSinceLevelLoad * 2) % 2;
             }
@@ -86,7 +85,7 @@ public class EndurancebarUI : MonoBehaviour
                 EnduranceText.text = Mathf.RoundToInt(_smoothValue).ToString();
             }
 
-            if (working)
+            if (lockedOut)
             {
                 var col = Color.white;
                 // The blink switches about every half second; during the lockout the bar is shown

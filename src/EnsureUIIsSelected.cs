@@ -54,10 +54,10 @@ public class EnsureUIIsSelected : MonoBehaviour
                     var btn = FindObjectOfType<UICancelButton>();
                     if (btn)
                     {
-                        Button bottn;
-                        if ((bottn = btn.GetComponent<Button>()))
+                        Button button;
+                        if ((button = btn.GetComponent<Button>()))
                         {
-                            ExecuteEvents.Execute(bottn.gameObject,
+                            ExecuteEvents.Execute(button.gameObject,
                                 new PointerEventData(EventSystem.current),
                                 ExecuteEvents.pointerClickHandler);
                         }
@@ -81,8 +81,8 @@ public class EnsureUIIsSelected : MonoBehaviour
                 float topY = float.NegativeInfinity;
                 foreach (var selectable in FindObjectsOfType<Selectable>())
                 {
-                    var noHighlight = selectable.GetComponent<UICancelButton>();
-                    if (noHighlight && noHighlight.NoAutoHighlight)
+                    var cancelButton = selectable.GetComponent<UICancelButton>();
+                    if (cancelButton && cancelButton.NoAutoHighlight)
                         continue;
                     if (!selectable.interactable)
                         continue;
@@ -129,32 +129,31 @@ public class EnsureUIIsSelected : MonoBehaviour
                     // the stick state is still tracked for each gamepad.
                     joystick = Vector2.zero;
 
-                    // Despite their names, hor holds up/down and ver holds left/right.
-                    var hor = (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadUp) ? 1 : 0) +
-                              (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadDown) ? -1 : 0);
-                    var ver = (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadRight) ? 1 : 0) +
-                              (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadLeft) ? -1 : 0);
+                    var vertical = (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadUp) ? 1 : 0) +
+                                   (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadDown) ? -1 : 0);
+                    var horizontal = (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadRight) ? 1 : 0) +
+                                     (GamepadHelper.GetGamepadButtonPressed(i, XboxButton.DPadLeft) ? -1 : 0);
 
                     if (!current)
                         break;
 
                     Selectable toSelect = null;
 
-                    if (hor > 0)
+                    if (vertical > 0)
                     {
                         toSelect = current.FindSelectableOnUp();
                     }
-                    else if (hor < 0)
+                    else if (vertical < 0)
                     {
                         toSelect = current.FindSelectableOnDown();
                     }
 
                     // A horizontal press overrides a vertical one within the same frame.
-                    if (ver > 0)
+                    if (horizontal > 0)
                     {
                         toSelect = current.FindSelectableOnRight();
                     }
-                    else if (ver < 0)
+                    else if (horizontal < 0)
                     {
                         toSelect = current.FindSelectableOnLeft();
                     }

@@ -69,10 +69,10 @@ public class HealthbarUI : MonoBehaviour
                 if (Images == null || Images.Count == 0)
                 {
                     Images = new System.Collections.Generic.List<Image>(GetComponentsInChildren<Image>(true));
-                    var exists = GetComponent<Image>();
-                    if (exists && !Images.Contains(exists))
+                    var ownImage = GetComponent<Image>();
+                    if (ownImage && !Images.Contains(ownImage))
                     {
-                        Images.Add(exists);
+                        Images.Add(ownImage);
                     }
                 }
 

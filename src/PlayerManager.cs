@@ -29,24 +29,24 @@ public class PlayerManager : SingletonBehavior<PlayerManager>
         Characters.Remove(pc);
     }
 
-    private static IEnumerable<PlayerController> Live => Characters.Where(c => c).ToList();
+    private static IEnumerable<PlayerController> Existing => Characters.Where(c => c).ToList();
 
     /// <summary>
     /// The human players, living or dead.
     /// </summary>
-    public static IEnumerable<PlayerController> GetAllPlayers() => Live.Where(c => c.IsPlayer);
+    public static IEnumerable<PlayerController> GetAllPlayers() => Existing.Where(c => c.IsPlayer);
 
     public static int PlayerCount => GetAllPlayers().Count();
 
     /// <summary>
     /// Living characters that no human controls: bosses, minions and NPCs.
     /// </summary>
-    public static int NPCCount => Live.Count(c => !c.IsPlayer && c.Alive);
+    public static int NPCCount => Existing.Count(c => !c.IsPlayer && c.Alive);
 
     /// <summary>
     /// The living characters of every other team.
     /// </summary>
-    public static IEnumerable<PlayerController> GetEnemiesOf(Team team) => Live.Where(c => c.Team != team && c.Alive);
+    public static IEnumerable<PlayerController> GetEnemiesOf(Team team) => Existing.Where(c => c.Team != team && c.Alive);
 
     public static IEnumerable<PlayerController> GetEnemiesOf(PlayerController p) =>
         p ? GetEnemiesOf(p.Team) : Enumerable.Empty<PlayerController>();

@@ -38,7 +38,7 @@ public class Projectile : MonoBehaviour
     /// Shared by all projectiles; one overlap query fills it per call, so overlaps beyond 16 in one
     /// tick are dropped.
     /// </summary>
-    protected static Collider2D[] res = new Collider2D[16];
+    protected static Collider2D[] Overlaps = new Collider2D[16];
 
     public bool ApplyDamage(Collider2D collider, float amountPerTick, bool continuous = false, DamageType type = DamageType.Physical)
     {
@@ -51,10 +51,10 @@ public class Projectile : MonoBehaviour
         ContactFilter2D filter = new ContactFilter2D();
         filter.useTriggers = false;
         filter.NoFilter();
-        int res_count = collider.OverlapCollider(filter, res);
-        for (int i = 0; i < res_count; ++i)
+        int count = collider.OverlapCollider(filter, Overlaps);
+        for (int i = 0; i < count; ++i)
         {
-            var otherCollider = res[i];
+            var otherCollider = Overlaps[i];
 
             if (hitHistory.Contains(otherCollider.gameObject))
             {

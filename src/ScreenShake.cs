@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Camera shake added up from impulses and applied through AutoCamera.CalcView. Each impulse
-/// starts at strength b, decays by a per second, and shakes at c per second.
+/// starts at its strength, loses decay per second, and shakes at speed per second.
 /// </summary>
 public static class ScreenShake
 {
@@ -22,15 +22,15 @@ public static class ScreenShake
     /// With a config key, "{key}.Decay", "{key}.Strength" and "{key}.Speed" in the settings file
     /// replace the three values.
     /// </summary>
-    public static void AddScreenShake(float a, float b, float c, string configKey = null)
+    public static void AddScreenShake(float decay, float strength, float speed, string configKey = null)
     {
         if (configKey != null)
         {
-            a = Configuration.GlobalConfig.GetConfiguredOverride(a, configKey + ".Decay");
-            b = Configuration.GlobalConfig.GetConfiguredOverride(b, configKey + ".Strength");
-            c = Configuration.GlobalConfig.GetConfiguredOverride(c, configKey + ".Speed");
+            decay = Configuration.GlobalConfig.GetConfiguredOverride(decay, configKey + ".Decay");
+            strength = Configuration.GlobalConfig.GetConfiguredOverride(strength, configKey + ".Strength");
+            speed = Configuration.GlobalConfig.GetConfiguredOverride(speed, configKey + ".Speed");
         }
-        Impulses.Add(new Impulse { Decay = a, Strength = b, Speed = c, Start = Time.time });
+        Impulses.Add(new Impulse { Decay = decay, Strength = strength, Speed = speed, Start = Time.time });
         var cam = AutoCamera.Instance;
         if (cam && cam != _hooked)
         {

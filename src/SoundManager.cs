@@ -49,9 +49,9 @@ public class SoundManager : MonoBehaviour
 
         // FindMatchingGroups can return several groups for one path, for example a group and one
         // of its children.
-        var mixers = GameplayMixer.FindMatchingGroups(path);
+        var groups = GameplayMixer.FindMatchingGroups(path);
 
-        if (mixers.Length == 0)
+        if (groups.Length == 0)
         {
             Debug.LogError("[GetMixerGroup] Attempted to use unknown mixer group \"" + path + "\"");
             return null;
@@ -59,15 +59,15 @@ public class SoundManager : MonoBehaviour
 
         // When several match, the first one whose name ends the path wins; if none does, the error
         // is logged and the first match is still used.
-        if (mixers.Length > 1)
+        if (groups.Length > 1)
         {
             // Try to match from the end
-            for (int mi = 0; mi < mixers.Length; mi++)
+            for (int mi = 0; mi < groups.Length; mi++)
             {
-                if (path.EndsWith(mixers[mi].name))
+                if (path.EndsWith(groups[mi].name))
                 {
-                    _invMixerCache[mixers[mi]] = path;
-                    var tmp = mixers[mi];
+                    _invMixerCache[groups[mi]] = path;
+                    var tmp = groups[mi];
                     _mixerCache[path] = tmp;
                     return tmp;
                 }
@@ -77,9 +77,9 @@ public class SoundManager : MonoBehaviour
                 "[GetMixerGroup] Found multiple paths for mixer at \"" + path + "\", could not resolve correctly...");
         }
 
-        _invMixerCache[mixers[0]] = path;
+        _invMixerCache[groups[0]] = path;
         {
-            var tmp = mixers[0];
+            var tmp = groups[0];
             _mixerCache[path] = tmp;
             return tmp;
         }
@@ -145,12 +145,12 @@ public class SoundManager : MonoBehaviour
     {
         if (!Instance.soundDict.ContainsKey(path))
         {
-            var cache = Resources.Load<AudioClip>(path);
-            Instance.soundDict[path] = cache;
+            var clip = Resources.Load<AudioClip>(path);
+            Instance.soundDict[path] = clip;
 
-            if (cache != null)
+            if (clip != null)
             {
-                Instance.invSoundDict[cache] = path;    
+                Instance.invSoundDict[clip] = path;    
             }
         }
 

@@ -26,8 +26,8 @@ public class SpawnPlayers : SingletonBehavior<SpawnPlayers>
         if (SpawnPoints.Count == 0)
             return transform.position;
 
-        var box = SpawnPoints[i % SpawnPoints.Count];
-        return box ? box.position : transform.position;
+        var point = SpawnPoints[i % SpawnPoints.Count];
+        return point ? point.position : transform.position;
     }
 
     /// <summary>

@@ -28,11 +28,11 @@ namespace Scripting {
 					UserData.RegistrationPolicy = new AutomaticRegistrationPolicy();
 					_env.Options.DebugPrint = s => Debug.Log(s, this);
 					_env.Options.ScriptLoader = new FileSystemScriptLoader() ;
-					InitialLoadManager.RunMethodsWithAttribute<GlobalScriptFunction>((type, method, func) => {
+					InitialLoadManager.RunMethodsWithAttribute<GlobalScriptFunction>((type, method, attr) => {
 						var par = method.GetParameters();
 						// Each tagged static method becomes a Lua global under the attribute's
 						// name; Lua arguments are converted to the C# parameter types.
-						_env.Globals[func.Name] = (Func<CallbackArguments, object>)(args => {
+						_env.Globals[attr.Name] = (Func<CallbackArguments, object>)(args => {
 							object[] parameters = new object[par.Length];
 							var arr = args.GetArray();
 							// Extra Lua arguments are rejected, but fewer are allowed; missing

@@ -88,11 +88,11 @@ namespace Dialogue.Scripts.Floaty
         
         public override void OnDialogueEnd()
         {
-            foreach (var op in DisabledTargets)
+            foreach (var target in DisabledTargets)
             {
-                if (op)
+                if (target)
                 {
-                    op.enabled = true;
+                    target.enabled = true;
                 }
             }
             
@@ -152,7 +152,7 @@ namespace Dialogue.Scripts.Floaty
             yield return ShowText("Farewell...");
             SingletonBehavior<DialogueUIManager>.Instance.ResetWindows();
             Floaty.GetComponent<MinimalAnimationController>().UseDead = true;
-            var death = SoundManager.PlaySpatialSound(
+            var deathSound = SoundManager.PlaySpatialSound(
                 Floaty.transform.position, 
                 "Sounds/Bosses/Boss3/Boss3_Death",
                 null,
@@ -160,7 +160,7 @@ namespace Dialogue.Scripts.Floaty
                 0.6f,
                 0.5f
                 );
-            death.FadeOut(2);
+            deathSound.FadeOut(2);
             yield return new WaitForSeconds(4f);
             // The animator is detached before the boss is destroyed, so its dead pose stays in the
             // scene. Its collider is removed so the pose does not block players.

@@ -184,10 +184,10 @@ namespace Dialogue.Scripts.Floaty
         }
 
         /// <summary>
-        /// Ends once at least PlayerCount distinct players have met innerLoop on some frame. A
+        /// Ends once at least PlayerCount distinct players have met the condition on some frame. A
         /// player who meets it once stays counted even if the condition lapses later.
         /// </summary>
-        private IEnumerator TutorialBlockForeachPlayer(HashSet<PlayerController> players, Func<PlayerController, bool> innerLoop)
+        private IEnumerator TutorialBlockForeachPlayer(HashSet<PlayerController> players, Func<PlayerController, bool> condition)
         {
             // The same set is reused by every step, so it is emptied before use and again
             // afterwards; otherwise an earlier step's players would end the next step at once.
@@ -197,7 +197,7 @@ namespace Dialogue.Scripts.Floaty
             {
                 foreach(var ply in PlayerManager.GetAllPlayers())
                 {
-                    if(innerLoop(ply))
+                    if(condition(ply))
                     {
                         players.Add(ply);
                     }
@@ -917,7 +917,7 @@ namespace Dialogue.Scripts.Floaty
                     }
                 
                     yield return ShowText("Is there anything you need before you try again?");
-                    int q = -1;
+                    int selected = -1;
 
                     yield return ShowResponses(new DialogueManager.DialogueResponse()
                     {
@@ -926,11 +926,11 @@ namespace Dialogue.Scripts.Floaty
                     }, new DialogueManager.DialogueResponse()
                     {
                         Text = "Could you show me how to use my weapons again? [Repeat Tutorial]",
-                        Selected = () => q = 0
+                        Selected = () => selected = 0
                     });
 
                     // The tutorial repeats until the player says they understand.
-                    if(q != -1)
+                    if(selected != -1)
                     {
                 	    bool makesSense = false;
                 	
