@@ -32,7 +32,7 @@ namespace Game.Tests
             Step();
         }
 
-        private float Hit(float damage) => 100 - damage * Player.Health.DamageTakenMultiplier;
+        private float HealthAfterHit(float damage) => 100 - damage * Player.Health.DamageTakenMultiplier;
 
         /// <summary>
         /// Runs the fight with the player kept beside the idle boss (and unable to die): the
@@ -130,7 +130,7 @@ namespace Game.Tests
             var explosion = Assert.IsType<Boss0Explosion>(Boss.Attacker.CurrentAttack);
             Assert.True(Boss.GetComponent<DemoBossAttackAssignment>().ExplosionParticles.isPlaying);
             Seconds(2.1f);
-            Assert.Equal(Hit(explosion.Damage), Player.Health.CurrentHealth, 3);
+            Assert.Equal(HealthAfterHit(explosion.Damage), Player.Health.CurrentHealth, 3);
             Assert.True(Boss.GetComponent<DemoBossAttackAssignment>().ExplosionBoomParticles.isPlaying);
             Seconds(2.5f);
             Assert.Null(Boss.Attacker.CurrentAttack);
@@ -148,11 +148,11 @@ namespace Game.Tests
             Seconds(1.1f);
             Assert.Equal(Player.transform.position.y + 4.5f, Boss.transform.position.y, 1);
             Seconds(0.5f);
-            Assert.Equal(Hit(punch.Damage), Player.Health.CurrentHealth, 3);
+            Assert.Equal(HealthAfterHit(punch.Damage), Player.Health.CurrentHealth, 3);
             Seconds(1);
             Assert.Null(Boss.Attacker.CurrentAttack);
             Assert.Equal(0, Boss.gameObject.layer);
-            Assert.Equal(Hit(punch.Damage), Player.Health.CurrentHealth, 3);
+            Assert.Equal(HealthAfterHit(punch.Damage), Player.Health.CurrentHealth, 3);
             Step(5);
             Assert.True(Boss.transform.position.y < 10, $"boss at {Boss.transform.position}");
         }
@@ -166,7 +166,7 @@ namespace Game.Tests
             var tentacle = Assert.Single(drill.SpawnedTentacles);
             Assert.Equal(Player.transform.position, tentacle.transform.position);
             Step(2);
-            Assert.Equal(Hit(drill.Damage), Player.Health.CurrentHealth, 3);
+            Assert.Equal(HealthAfterHit(drill.Damage), Player.Health.CurrentHealth, 3);
             Seconds(0.5f);
             Assert.Null(Boss.Attacker.CurrentAttack);
             Assert.False(tentacle);
